@@ -1,5 +1,5 @@
 using System;
-using CytaLio.ModbusProtocol.ModBus2;
+using static CytaLio.ModbusProtocol.ModBus2;
 
 namespace CytaLio
 {

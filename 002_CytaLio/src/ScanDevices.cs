@@ -4,7 +4,7 @@ using System.Linq;
 using System.ComponentModel;
 using System.Threading;
 using CytaLio.Registers;
-using CytaLio.ModbusProtocol.ModBus2;
+using static CytaLio.ModbusProtocol.ModBus2;
 using CytaLio.ComInterface;
 
 namespace CytaLio

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using CytaLio.ComPort;
 using CytaLio.XDb;
 namespace CytaLio.ITS
 {

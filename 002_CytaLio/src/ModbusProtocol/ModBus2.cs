@@ -479,7 +479,7 @@ namespace CytaLio.ModbusProtocol
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
 
-		if (CytaLio.ModbusProtocol.Communication.IsConnected)
+		if (CytaLio.Communication.IsConnected)
 		{
 			bool resultValue = true;
 			byte[] message = new byte[8];
@@ -501,7 +501,7 @@ namespace CytaLio.ModbusProtocol
 			
 			try
 			{
-				CytaLio.ModbusProtocol.Communication.SendRequest(message, ref response, ref modbusStatus);
+				CytaLio.Communication.SendRequest(message, ref response, ref modbusStatus);
 			}
 			catch (Exception ex)
 			{
@@ -511,8 +511,8 @@ namespace CytaLio.ModbusProtocol
 			}
 			
 			SendMessagesString += System.Environment.NewLine + "RX: " + GetBytesString(response);
-			if (CytaLio.ModbusProtocol.Communication.isError == true)
-				ErrorMessageLog += System.Environment.NewLine + CytaLio.ModbusProtocol.Communication.tempErrorLog;
+			if (CytaLio.Communication.isError == true)
+				ErrorMessageLog += System.Environment.NewLine + CytaLio.Communication.tempErrorLog;
 			
 			// Only a response whose function byte does not have bit 7 set is parsed as data.
 			// Otherwise byte 2 is passed on as the exception code.
@@ -601,7 +601,7 @@ namespace CytaLio.ModbusProtocol
 		SendMessagesString = string.Empty;
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
-		if (CytaLio.ModbusProtocol.Communication.IsConnected)
+		if (CytaLio.Communication.IsConnected)
 		{
 			// The response buffer is sized for the expected number of registers. The CRC check
 			// then reads the last two bytes of that size.
@@ -620,13 +620,13 @@ namespace CytaLio.ModbusProtocol
 				do
 				{
 					modbusStatus = string.Empty;
-					CytaLio.ModbusProtocol.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
-					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.ModbusProtocol.Communication.isError.ToString());
+					CytaLio.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
+					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.Communication.isError.ToString());
 					retryCount++;
-				} while (CytaLio.ModbusProtocol.Communication.isError == true && retryCount < maxCommandRetry);
+				} while (CytaLio.Communication.isError == true && retryCount < maxCommandRetry);
 
-				if (CytaLio.ModbusProtocol.Communication.isError == true)
-					ErrorMessageLog += System.Environment.NewLine + CytaLio.ModbusProtocol.Communication.tempErrorLog;
+				if (CytaLio.Communication.isError == true)
+					ErrorMessageLog += System.Environment.NewLine + CytaLio.Communication.tempErrorLog;
 			}
 			catch (Exception ex)
 			{
@@ -693,7 +693,7 @@ namespace CytaLio.ModbusProtocol
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
 		
-		if (CytaLio.ModbusProtocol.Communication.IsConnected)
+		if (CytaLio.Communication.IsConnected)
 		{
 			
 			byte[] sendRequestMessage = new byte[8], recievedResponseMessage = new byte[5 + 2 * registerCount];
@@ -708,13 +708,13 @@ namespace CytaLio.ModbusProtocol
 				do
 				{
 					modbusStatus = string.Empty;
-					CytaLio.ModbusProtocol.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
-					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.ModbusProtocol.Communication.isError.ToString());
+					CytaLio.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
+					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.Communication.isError.ToString());
 					retryCount++;
-				} while (CytaLio.ModbusProtocol.Communication.isError == true && retryCount < maxCommandRetry);
+				} while (CytaLio.Communication.isError == true && retryCount < maxCommandRetry);
 
-				if (CytaLio.ModbusProtocol.Communication.isError == true)
-					ErrorMessageLog += System.Environment.NewLine + CytaLio.ModbusProtocol.Communication.tempErrorLog;
+				if (CytaLio.Communication.isError == true)
+					ErrorMessageLog += System.Environment.NewLine + CytaLio.Communication.tempErrorLog;
 			}
 			catch (Exception ex)
 			{
@@ -779,7 +779,7 @@ namespace CytaLio.ModbusProtocol
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
 		
-		if (CytaLio.ModbusProtocol.Communication.IsConnected)
+		if (CytaLio.Communication.IsConnected)
 		{
 			bool resultValue = true;
 			// The 8-byte buffer matches the fixed echo length of a single-coil write.
@@ -796,13 +796,13 @@ namespace CytaLio.ModbusProtocol
 				do
 				{
 					modbusStatus = string.Empty;
-					CytaLio.ModbusProtocol.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
-					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.ModbusProtocol.Communication.isError.ToString());
+					CytaLio.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
+					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.Communication.isError.ToString());
 					retryCount++;
-				} while (CytaLio.ModbusProtocol.Communication.isError == true && retryCount < maxCommandRetry);
+				} while (CytaLio.Communication.isError == true && retryCount < maxCommandRetry);
 
-				if (CytaLio.ModbusProtocol.Communication.isError == true)
-					ErrorMessageLog += System.Environment.NewLine + CytaLio.ModbusProtocol.Communication.tempErrorLog;
+				if (CytaLio.Communication.isError == true)
+					ErrorMessageLog += System.Environment.NewLine + CytaLio.Communication.tempErrorLog;
 			}
 			catch (Exception ex)
 			{
@@ -886,7 +886,7 @@ namespace CytaLio.ModbusProtocol
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
 		
-		if (CytaLio.ModbusProtocol.Communication.IsConnected)
+		if (CytaLio.Communication.IsConnected)
 		{
 			bool resultValue = true;
 			byte[] sendRequestMessage = new byte[8], recievedResponseMessage = new byte[8];
@@ -900,13 +900,13 @@ namespace CytaLio.ModbusProtocol
 				do
 				{
 					modbusStatus = string.Empty;
-					CytaLio.ModbusProtocol.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
-					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.ModbusProtocol.Communication.isError.ToString());
+					CytaLio.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
+					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.Communication.isError.ToString());
 					retryCount++;
-				} while (CytaLio.ModbusProtocol.Communication.isError == true && retryCount < maxCommandRetry);
+				} while (CytaLio.Communication.isError == true && retryCount < maxCommandRetry);
 
-				if (CytaLio.ModbusProtocol.Communication.isError == true)
-					ErrorMessageLog += System.Environment.NewLine + CytaLio.ModbusProtocol.Communication.tempErrorLog;
+				if (CytaLio.Communication.isError == true)
+					ErrorMessageLog += System.Environment.NewLine + CytaLio.Communication.tempErrorLog;
 			}
 			catch (Exception ex)
 			{
@@ -982,7 +982,7 @@ namespace CytaLio.ModbusProtocol
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
 
-		if (CytaLio.ModbusProtocol.Communication.IsConnected)
+		if (CytaLio.Communication.IsConnected)
 		{
 			bool resultValue = true;
 			// The expected reply length is 5 plus the data length. A null dataBytes throws here,
@@ -1001,13 +1001,13 @@ namespace CytaLio.ModbusProtocol
 				do
 				{
 					modbusStatus = string.Empty;
-					CytaLio.ModbusProtocol.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
-					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.ModbusProtocol.Communication.isError.ToString());
+					CytaLio.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
+					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.Communication.isError.ToString());
 					retryCount++;
-				} while (CytaLio.ModbusProtocol.Communication.isError == true && retryCount < maxCommandRetry);
+				} while (CytaLio.Communication.isError == true && retryCount < maxCommandRetry);
 				
-				if (CytaLio.ModbusProtocol.Communication.isError == true)
-					ErrorMessageLog += System.Environment.NewLine + CytaLio.ModbusProtocol.Communication.tempErrorLog;
+				if (CytaLio.Communication.isError == true)
+					ErrorMessageLog += System.Environment.NewLine + CytaLio.Communication.tempErrorLog;
 			}
 			catch (Exception ex)
 			{
@@ -1106,7 +1106,7 @@ namespace CytaLio.ModbusProtocol
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
 		
-		if (CytaLio.ModbusProtocol.Communication.IsConnected)
+		if (CytaLio.Communication.IsConnected)
 		{
 			bool resultValue = true;
 			// A write-multiple reply is 8 bytes: address, function, start address, quantity and
@@ -1122,13 +1122,13 @@ namespace CytaLio.ModbusProtocol
 				do
 				{
 					modbusStatus = string.Empty;
-					CytaLio.ModbusProtocol.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
-					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.ModbusProtocol.Communication.isError.ToString());
+					CytaLio.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
+					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.Communication.isError.ToString());
 					retryCount++;
-				} while (CytaLio.ModbusProtocol.Communication.isError == true && retryCount < maxCommandRetry);
+				} while (CytaLio.Communication.isError == true && retryCount < maxCommandRetry);
 				
-				if (CytaLio.ModbusProtocol.Communication.isError == true)
-					ErrorMessageLog += System.Environment.NewLine + CytaLio.ModbusProtocol.Communication.tempErrorLog;
+				if (CytaLio.Communication.isError == true)
+					ErrorMessageLog += System.Environment.NewLine + CytaLio.Communication.tempErrorLog;
 			}
 			catch (Exception ex)
 			{
@@ -1219,7 +1219,7 @@ namespace CytaLio.ModbusProtocol
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
 		
-		if (CytaLio.ModbusProtocol.Communication.IsConnected)
+		if (CytaLio.Communication.IsConnected)
 		{
 			bool resultValue = true;
 			// The fixed 128-byte buffer means CheckResponse reads the CRC from positions 126 and
@@ -1235,13 +1235,13 @@ namespace CytaLio.ModbusProtocol
 				do
 				{
 					modbusStatus = string.Empty;
-					CytaLio.ModbusProtocol.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
-					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.ModbusProtocol.Communication.isError.ToString());
+					CytaLio.Communication.SendRequest(sendRequestMessage, ref recievedResponseMessage, ref modbusStatus);
+					Console.WriteLine("Retries =" + retryCount + " | Communication Error: " + CytaLio.Communication.isError.ToString());
 					retryCount++;
-				} while (CytaLio.ModbusProtocol.Communication.isError == true && retryCount < maxCommandRetry);
+				} while (CytaLio.Communication.isError == true && retryCount < maxCommandRetry);
 				
-				if (CytaLio.ModbusProtocol.Communication.isError == true)
-					ErrorMessageLog += System.Environment.NewLine + CytaLio.ModbusProtocol.Communication.tempErrorLog;
+				if (CytaLio.Communication.isError == true)
+					ErrorMessageLog += System.Environment.NewLine + CytaLio.Communication.tempErrorLog;
 			}
 			catch (Exception ex)
 			{
