@@ -111,7 +111,7 @@ namespace CytaLio
                 {
                     // res is computed but never used afterwards; only the value parsed below
                     // decides Register.
-                    if (value.Length > 2)
+                    if (value.Length > 4)
                         res = value.Substring(0, 4);
                     else res = value;
                 }

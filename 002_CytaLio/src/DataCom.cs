@@ -58,6 +58,8 @@ namespace CytaLio
                 {
                     mainComInterface.Initialized();
                     IsConnected = mainComInterface.IsConnected;
+                    if (!IsConnected)
+                        errorMsg = mainComInterface.ErrMEssage;
                 }
             }
             catch (Exception ex)
@@ -115,6 +117,7 @@ namespace CytaLio
                     case ComType.RS485:
                     default:
                         (mainComInterface as DeviceSerial).PortSettings = settings as Comports;
+                        TimeRWIntervalms = (settings as Comports)?.TimeRWIntervalms ?? TimeRWIntervalms;
                         break;
                 }
             }
@@ -213,6 +216,7 @@ namespace CytaLio
             {
                 mainComInterface.Uninitialized();
             }
+            IsConnected = false;
         }
     }
 }

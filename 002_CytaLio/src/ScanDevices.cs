@@ -141,16 +141,14 @@ namespace CytaLio
         }
 
         /// <summary>
-        /// Replaces an entry with the same address or appends and re-sorts by address. The
-        /// replacement search only runs once the list holds two or more entries, so with zero or
-        /// one entry a duplicate address is appended rather than replaced.
+        /// Replaces an entry with the same address or appends and re-sorts by address.
         /// </summary>
         public void AddDetectedDeviceToList(ScanDeviceAttribute deviceDetected)
         {
             if (this.DetectedDevices != null)
             {
                 bool isModified = false;
-                if (this.DetectedDevices.Count >= 2)
+                if (this.DetectedDevices.Count >= 1)
                 {
                     for (int i = 0; i < this.DetectedDevices.Count; i++)
                     {

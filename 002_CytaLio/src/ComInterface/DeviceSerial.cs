@@ -218,6 +218,7 @@ namespace CytaLio.ComInterface
             }
             catch (Exception ex)
             {
+                retVal = false;
                 IsError = true;
                 errorMessage = errMEssage = ex.Message;
             }
@@ -270,6 +271,7 @@ namespace CytaLio.ComInterface
             }
             catch (Exception ex)
             {
+                retVal = false;
                 IsError = true;
                 errorMessage = errMEssage = ex.Message;
             }
@@ -282,6 +284,7 @@ namespace CytaLio.ComInterface
         public void Uninitialized()
         {
             ClosePort(ref errMEssage);
+            IsConnected = false;
         }
         #endregion
 

@@ -557,9 +557,9 @@ namespace CytaLio.ModbusProtocol
                 //Send and receive response
                 try
                 {
-                    // The 10 passed here and in the other single-exchange calls is a value handed
-                    // to DataCom.SendRequest; the file-record read passes 500 instead.
-                    DataCom.SendRequest(message, ref returnResponse, ref modbusStatus, 10);
+                    // Single exchanges wait the link's configured reply time; the file-record read
+                    // passes 500 instead.
+                    DataCom.SendRequest(message, ref returnResponse, ref modbusStatus, DataCom.TimeRWIntervalms);
                 }
                 catch (Exception ex)
                 {
@@ -700,7 +700,7 @@ namespace CytaLio.ModbusProtocol
                         // modbusStatus is reset on each attempt, so only the last attempt's status
                         // survives.
                         modbusStatus = string.Empty ;
-                        DataCom.SendRequest(request, ref returnResponse, ref modbusStatus, 10);
+                        DataCom.SendRequest(request, ref returnResponse, ref modbusStatus, DataCom.TimeRWIntervalms);
                         Console.WriteLine("Retries =" + Retries + " | Communication Error: " + DataCom.isError +"| Response Lenght: "+ returnResponse.Length);
                         Retries++;
                     } while ((DataCom.isError == true) && (Retries < maxCommandRetry));
@@ -813,7 +813,7 @@ namespace CytaLio.ModbusProtocol
                     do
                     {
                         modbusStatus = string.Empty;
-                        DataCom.SendRequest(request, ref returnResponse, ref modbusStatus, 10);
+                        DataCom.SendRequest(request, ref returnResponse, ref modbusStatus, DataCom.TimeRWIntervalms);
                         Console.WriteLine("Retries =" + Retries + " | Communication Error: " + DataCom.isError);
                         Retries++;
                     } while ((DataCom.isError == true) && (Retries < maxCommandRetry));
@@ -919,15 +919,13 @@ namespace CytaLio.ModbusProtocol
                     do
                     {
                         modbusStatus = string.Empty;
-                        DataCom.SendRequest(request, ref returnedResponse, ref modbusStatus, 10);
+                        DataCom.SendRequest(request, ref returnedResponse, ref modbusStatus, DataCom.TimeRWIntervalms);
                         Console.WriteLine("Retries =" + Retries + " | Communication Error: " + DataCom.isError);
                         Retries++;
                     } while ((DataCom.isError == true) && (Retries < maxCommandRetry));
 
 
-                    // This tests Communication.isError, while the retry loop above tests
-                    // DataCom.isError.
-                    if (Communication.isError)
+                    if (DataCom.isError)
                         ErrorMessageLog = ErrorMessageLog +
                                         Environment.NewLine + DataCom.tempErrorLog;
                 }
@@ -1040,7 +1038,7 @@ namespace CytaLio.ModbusProtocol
                     do
                     {
                         modbusStatus = string.Empty;
-                        DataCom.SendRequest(request, ref returnedResponse, ref modbusStatus, 10);
+                        DataCom.SendRequest(request, ref returnedResponse, ref modbusStatus, DataCom.TimeRWIntervalms);
 
                         Console.WriteLine("Retries =" + Retries + " | Communication Error: " + DataCom.isError);
                         Retries++;
@@ -1159,12 +1157,12 @@ namespace CytaLio.ModbusProtocol
                     do
                     {
                         modbusStatus = string.Empty ;
-                        DataCom.SendRequest(message, ref returnResponse, ref modbusStatus, 10);
+                        DataCom.SendRequest(message, ref returnResponse, ref modbusStatus, DataCom.TimeRWIntervalms);
                         Console.WriteLine("Retries =" + Retries + " | Communication Error: " + DataCom.isError);
                         Retries++;
                     } while ((DataCom.isError == true) && (Retries < maxCommandRetry));
 
-                    if (Communication.isError)
+                    if (DataCom.isError)
                         ErrorMessageLog = ErrorMessageLog +
                                         Environment.NewLine + DataCom.tempErrorLog;
                 }
@@ -1251,7 +1249,7 @@ namespace CytaLio.ModbusProtocol
                     do
                     {
                         modbusStatus = string.Empty;
-                        DataCom.SendRequest(message, ref returnResponse, ref modbusStatus, 10);
+                        DataCom.SendRequest(message, ref returnResponse, ref modbusStatus, DataCom.TimeRWIntervalms);
                         Console.WriteLine("Retries =" + Retries + " | Communication Error: " + DataCom.isError);
                         Retries++;
                     } while ((DataCom.isError == true) && (Retries < maxCommandRetry));
@@ -1388,7 +1386,7 @@ namespace CytaLio.ModbusProtocol
                     do
                     {
                         modbusStatus = string.Empty;
-                        // File-record reads pass 500 instead of 10 to DataCom.SendRequest.
+                        // File-record reads pass 500 instead of the link's reply time to DataCom.SendRequest.
                         DataCom.SendRequest(message, ref returnResponse, ref modbusStatus, 500);
                         Console.WriteLine("Retries =" + Retries + " | Communication Error: " + DataCom.isError);
                         Retries++;
@@ -1428,12 +1426,11 @@ namespace CytaLio.ModbusProtocol
                         }
 
                         // Data is copied from offset 2, so responseValues[0] is the reply byte
-                        // count, followed by the sub-responses. The array has one more slot than
-                        // bytes copied, and the last slot stays zero.
+                        // count, followed by the sub-responses.
                         responseValues = new byte[length + 1];
 
                         //Copy data bytes from returnResponse to responseValues
-                        for (int i = 0; i < length; i++)
+                        for (int i = 0; i < length + 1; i++)
                         {
                             responseValues[i] = returnResponse[i + 2];
                         }
@@ -1554,9 +1551,7 @@ namespace CytaLio.ModbusProtocol
                 Console.WriteLine("Func03_ReadHoldingRegisters Return Byte Count: " +responseValueBytes.Length);
                 if (responseValueBytes != null)
                 {
-                    // A result of 6 bytes or fewer, which means 3 registers or fewer, gives an
-                    // empty array even when the read succeeded.
-                    if (responseValueBytes.Length > 6)
+                    if (responseValueBytes.Length > 0)
                     {
                         //Move by two bytes each that form a number
                         for (int i = 0; i + 1 < responseValueBytes.Length; i += 2)
@@ -1598,7 +1593,7 @@ namespace CytaLio.ModbusProtocol
                 {
                     if (responseValueBytes != null)
                     {
-                        if (responseValueBytes.Length > 6)
+                        if (responseValueBytes.Length > 0)
                         {
                             // In the array filled by Func20, index 0 is the overall byte count,
                             // index 1 is this sub-response's length and index 2 is its reference
