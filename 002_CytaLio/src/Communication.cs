@@ -234,12 +234,13 @@ namespace CytaLio
         /// <summary>
         /// Requires InitializedRS485 to have connected first, because this method never opens the
         /// port. At the end, errorMessage is overwritten with errorMsg, so after a success it still
-        /// carries whatever message an earlier call stored.
+        /// carries whatever message an earlier call stored. isError tells of this request only.
         /// </summary>
         public static void SendRequest(byte[] writeArray, ref byte[] readArray, ref string errorMessage)
         {
             int nbrWritten = 0;
             tempErrorLog = string.Empty;
+            isError = false;
             try
             {
                 // a call to Open the port can NEVER be done in here. This was done to make sure the communication

@@ -161,11 +161,14 @@ namespace CytaLio.XDb
 
         /// <summary>
         /// Returns the type's container node even when nothing was removed, so SaveObject can reuse
-        /// it.
+        /// it. An object that came back inline in its parent has no node of its own: its stored
+        /// copy is found by its Guid.
         /// </summary>
         public static XmlNode RemoveCurrentObject(string typeString, IXDbSerializable iXDbSerializable)
         {
             XmlNode oldParentTypeNode = rootNode.SelectSingleNode(typeString);
+            if (iXDbSerializable.XmlNode == null && oldParentTypeNode != null)
+                iXDbSerializable.XmlNode = oldParentTypeNode.SelectSingleNode("*[Guid='" + iXDbSerializable.Guid + "']");
             if (iXDbSerializable.XmlNode != null && oldParentTypeNode != null)
             {
                 try

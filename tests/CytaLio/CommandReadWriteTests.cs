@@ -1,0 +1,62 @@
+using System.Linq;
+using CytaLio;
+using CytaLio.ModbusProtocol;
+using CytaLio.Registers;
+using Xunit;
+
+namespace Tests.CytaLio
+{
+    /// <summary>
+    /// Command.Read and Command.Write through ModBus2 over the static Communication link, with
+    /// Command.comport pointing at the stand-in.
+    /// </summary>
+    [Collection("Bus")]
+    public class CommandReadWriteTests
+    {
+        private static Command Register(ushort register) => new Command
+        {
+            Address = 0xC0,
+            Register = register,
+            DataSize = 1,
+            DataFormat = new Direct(DataFormat.mode.DIRECT, 1),
+            ReadFunctionCode = ModBus2.FunctionCode.ReadHoldingRegisters,
+            WriteFunctionCode = ModBus2.FunctionCode.WriteSingleRegister,
+        };
+
+        [Fact]
+        public void ReadAndWriteGoThroughTheComport()
+        {
+            using (StandIn psu = new StandIn())
+            {
+                Command.comport = psu.Settings();
+                Command write = Register(0x83);
+                write.ActualData = "321";
+                write.Write();
+                Assert.Equal("Write successful", write.MessageStatus);
+
+                Command read = Register(0x83);
+                read.Read();
+                Assert.Equal("Read Successful", read.MessageStatus);
+                Assert.Equal("321", read.ActualData);
+            }
+        }
+
+        [Fact]
+        public void AGoodRequestAfterAFailedOneGoesOutOnce()
+        {
+            using (StandIn psu = new StandIn())
+            {
+                Communication.InitializedRS485(psu.Settings(100));
+                ModBus2 modbus = new ModBus2 { maxCommandRetry = 3 };
+                byte[] data = new byte[2];
+                Assert.False(modbus.Func03_ReadHoldingRegisters(0xC5, 0x80, 1, ref data));
+                Assert.Equal(3, psu.Frames.Length);
+
+                Assert.True(modbus.Func03_ReadHoldingRegisters(0xC0, 0x80, 1, ref data));
+                Assert.Equal(new byte[] { 0x12, 0xC0 }, data);
+                Assert.Equal(4, psu.Frames.Length);
+                Communication.UnInitializedRS485();
+            }
+        }
+    }
+}
