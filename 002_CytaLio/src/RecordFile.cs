@@ -83,8 +83,8 @@ namespace CytaLio
             return data.ToArray();
         }
         /// <summary>
-        /// No type byte. The six-byte header is high byte first, then each Data word follows low
-        /// byte first, e.g. 0x1234 gives 34 12. Data must not be null.
+        /// The type, then file, record and length, then each Data word, all high byte first, e.g.
+        /// 0x1234 gives 12 34. Data must not be null.
         /// </summary>
         public byte[] GetRecordParameterDataForWriteRecord()
         {
@@ -99,6 +99,7 @@ namespace CytaLio
             byte recordMsb = (byte)(record >>= 8);
             byte lenLsb = (byte)(length & 0x00FF);
             byte lenMsb = (byte)(length >>= 8);
+            data.Add(Type);
             data.Add(fileMsb);
             data.Add(fileLsb);
             data.Add(recordMsb);
@@ -108,8 +109,8 @@ namespace CytaLio
             foreach (ushort us in Data) 
             {
                 ushort temp = us;
+                data.Add((byte)(temp >> 8));
                 data.Add((byte)(temp & 0x00FF));
-                data.Add((byte)(temp >>= 8));
             }
 
             return data.ToArray();

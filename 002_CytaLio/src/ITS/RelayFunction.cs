@@ -170,7 +170,6 @@ namespace CytaLio.ITS
         {
 
             short deviceAddress = 0;
-            short value = 0;
             
             if (settings != null)
             {
@@ -211,7 +210,7 @@ namespace CytaLio.ITS
                 _MessagesString = "Error: ITS GUI Settings is empty.";
             }
 
-            return value;
+            return deviceAddress;
         }
         /// <summary>
         /// Same request as SetAllRelayModule(RelayState), but on the given port; baud rate, data
@@ -303,14 +302,17 @@ namespace CytaLio.ITS
 
             return value;
         }
+        /// <summary>
+        /// Sets the address every other call talks to.
+        /// </summary>
         public static bool SetDeviceAddress(byte deviceAddress)
         {
-            bool status = true;
-            return status;
+            settings.DeviceAddress = deviceAddress;
+            return true;
         }
         public static byte ReadDeviceAddress()
         {
-            return 0xD0;
+            return settings.DeviceAddress;
         }
         /// <summary>
         /// Same as ModuleDetect(), but the port name comes from the caller.
@@ -568,19 +570,17 @@ namespace CytaLio.ITS
         }
         public static bool CloseAllSerial()
         {
-            bool status = true;
-            return status;
+            return CloseSerial();
         }
         /// <summary>
         /// Applies relayState to every assigned unit port when the first unit is marked active;
-        /// otherwise it uses the single saved port. UnitsInfo must hold at least one entry, or the
-        /// index below throws.
+        /// otherwise, or with no first unit, it uses the single saved port.
         /// </summary>
         public static void SetAll_ITSRelayModule(RelayState relayState)
         {
             Comports comSettings = settings.PortSettings;
 
-            if (comSettings.UnitsInfo[0].IsUnitActive == true)
+            if (comSettings.UnitsInfo[0]?.IsUnitActive == true)
             {
                 foreach (UnitInformation unitInfo in comSettings.UnitsInfo)
                 {

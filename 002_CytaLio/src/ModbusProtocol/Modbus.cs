@@ -197,7 +197,7 @@ namespace CytaLio.ModbusProtocol
             message[message.Length - 2] = CRC[0];
         }
         /// <summary>
-        /// For 0x14 the byte count field is two per record, followed by each record's read
+        /// For 0x14 the byte count field is seven per record, followed by each record's read
         /// sub-request. For 0x15 each record adds 7 header bytes plus two per register, so two
         /// records of Lenght 3 give (3*2+7)*2 = 26. The count is a byte, so totals above 255 wrap.
         /// For other function codes or a null array only address and function code precede the CRC.
@@ -213,7 +213,7 @@ namespace CytaLio.ModbusProtocol
             {
                 if (type == 0x14)
                 {
-                    dataFieldLenght = (byte)(recordFileParameter.Length * 2);
+                    dataFieldLenght = (byte)(recordFileParameter.Length * 7);
                     listByteMessage.Add(dataFieldLenght);
                     foreach (RecordFile recordFile in recordFileParameter)
                     {
@@ -236,13 +236,13 @@ namespace CytaLio.ModbusProtocol
 
 
 
-            GetCRC(listByteMessage.ToArray(), ref CRC);
-
-            // The CRC is appended low byte first, then high byte.
-            listByteMessage.Add(CRC[0]);
-            listByteMessage.Add(CRC[1]);
-                
+            // Two slots for the CRC, which GetCRC leaves out; it goes low byte first, then high byte.
+            listByteMessage.Add(0);
+            listByteMessage.Add(0);
             message = listByteMessage.ToArray();
+            GetCRC(message, ref CRC);
+            message[message.Length - 2] = CRC[0];
+            message[message.Length - 1] = CRC[1];
         }
         /// <summary>
         /// 8-byte request: address, function, start and count each big-endian, then the CRC low and
@@ -376,12 +376,11 @@ namespace CytaLio.ModbusProtocol
         }
 
         /// <summary>
-        /// bitNumber is fixed at 0, so the range check never throws and the result is bit 0 of the
-        /// byte passed in.
+        /// An exception reply echoes the function code with bit 7 set.
         /// </summary>
         private bool IsErrorFound(byte functionCode)
         {
-            int bitNumber = 0;
+            int bitNumber = 7;
             if (bitNumber < 0 || bitNumber > 7)
                 throw new ArgumentOutOfRangeException("bitNumber", bitNumber, "bitNumber must be 0..7");
             return ((functionCode & (1 << bitNumber)) != 0);
@@ -439,11 +438,8 @@ namespace CytaLio.ModbusProtocol
 
                     this.SendMessagesString = this.SendMessagesString + System.Environment.NewLine + "RX: " + GetBytesString(response);
 
-                    // response[1] is the function code echoed by the device and is used here as an
-                    // index, so a reply echoing 0x03 has its byte 3 tested. IsErrorFound looks
-                    // only at bit 0 of that byte. An echoed code at or beyond the buffer length
-                    // throws IndexOutOfRangeException here, outside the try block.
-                    if (!IsErrorFound(response[((int)response[1])]))
+                    // response[1] is the function code echoed by the device.
+                    if (!IsErrorFound(response[1]))
                     {                  //Evaluate message:
                         if (CheckResponse(response))
                         {
@@ -715,13 +711,15 @@ namespace CytaLio.ModbusProtocol
 
                 byte[] message = new byte[8];
 
-                // The reply length is fixed at 8 bytes whatever the records asked for, and only
-                // its CRC is checked.
-                byte[] response = new byte[8];
-
-
                 //Build outgoing modbus message:
                 BuildMessage(address, (byte)functionCode, recordFileParameters, ref message);
+
+                // A write (0x15) is echoed whole. A read reply carries, per record, a length byte, a
+                // reference-type byte and two bytes per register, plus 5 framing bytes.
+                int responseLength = 5;
+                foreach (RecordFile recordFile in recordFileParameters)
+                    responseLength += 2 + 2 * recordFile.Lenght;
+                byte[] response = new byte[functionCode == FunctionCode.WriteFileRecord ? message.Length : responseLength];
 
                 this.SendMessagesString = "TX: " + GetBytesString(message);
 
@@ -743,7 +741,17 @@ namespace CytaLio.ModbusProtocol
                 //Evaluate message:
                 if (CheckResponse(response))
                 {
-
+                    // The registers of every record read, in order, each high byte first.
+                    if (functionCode == FunctionCode.ReadFileRecord)
+                    {
+                        List<short> values = new List<short>();
+                        for (int index = 3; index < 3 + response[2]; index += response[index] + 1)
+                        {
+                            for (int i = index + 2; i + 1 <= index + response[index]; i += 2)
+                                values.Add((short)((response[i] << 8) | response[i + 1]));
+                        }
+                        responseValues = values.ToArray();
+                    }
 
                     bRetrn = true;
                     modbusStatus = "Send Request successful";
@@ -872,10 +880,8 @@ namespace CytaLio.ModbusProtocol
                 //Request is always 8 bytes:
                 byte[] message = new byte[8];
                 
-                //Response buffer:
-                //5 bytes + 2 bytes per register requested:
-                byte[] response = new byte[5 +
-                    (2 * registers)];
+                // The function 06 reply is the 8-byte echo of the request.
+                byte[] response = new byte[8];
 
              
                 //Build outgoing modbus message:
@@ -912,8 +918,6 @@ namespace CytaLio.ModbusProtocol
                             values[i] += response[(2 * i) + 4];
                         }
 
-                        // The reply buffer is 5 + 2*registers bytes, so this check passes only
-                        // when registers is 2 or more.
                         if (response.Length < 8)
                         {
                             modbusStatus = "Write Failed. Response lenght recevied is less the 8 bytes.";
