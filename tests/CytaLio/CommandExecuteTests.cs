@@ -40,22 +40,22 @@ namespace Tests.CytaLio
             using (StandIn psu = new StandIn())
             {
                 DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
-                Assert.Equal("48", Read(Direct(0x80)));
-                Assert.Equal("1000000000000001", Read(Register(0x82, new StatusRegister(DataFormat.mode.BITMAP))));
+                Assert.Equal("48", Read(Direct(0xB0)));
+                Assert.Equal("1000000000000001", Read(Register(0x70, new StatusRegister(DataFormat.mode.BITMAP))));
                 Assert.Equal("LCM10KW-N-P", Read(Register(2, new DataFormat { Mode = DataFormat.mode.ASCII }, 6)).TrimEnd('\0'));
 
-                Command single = Direct(0x83);
+                Command single = Direct(0x85);
                 single.ActualData = "12.34";
                 single.ExecuteWrite();
                 Assert.False(single.IsError, single._ErrorComLog);
-                Assert.Equal("12.34", Read(Direct(0x83)));
+                Assert.Equal("12.34", Read(Direct(0x85)));
 
-                Command pair = Direct(0x90, 1, 2);
+                Command pair = Direct(60, 1, 2);
                 pair.ActualData = "70000";
                 pair.ExecuteWrite();
                 Assert.False(pair.IsError, pair._ErrorComLog);
-                Assert.Equal("70000", Read(Direct(0x90, 1, 2)));
-                Assert.Contains(psu.Frames, f => f.StartsWith("C0 10 00 90 00 02 04 00 01 11 70"));
+                Assert.Equal("70000", Read(Direct(60, 1, 2)));
+                Assert.Contains(psu.Frames, f => f.StartsWith("C0 10 00 3C 00 02 04 00 01 11 70"));
             }
         }
 
@@ -65,7 +65,7 @@ namespace Tests.CytaLio
             using (StandIn psu = new StandIn())
             {
                 DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
-                Command absent = Direct(0x80, address: 0xC5);
+                Command absent = Direct(0xB0, address: 0xC5);
                 absent.SetRetryMAxLimit(1);
                 absent.ExecuteRead();
                 Assert.True(absent.IsError);
@@ -82,7 +82,7 @@ namespace Tests.CytaLio
                 DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
                 DataCom.Initialized();
                 ModBusInterface modbus = new ModBusInterface();
-                Assert.Equal(new ushort[] { 4800, 1234 }, modbus.ReadBlockRegisters(0xC0, 0x80, 2));
+                Assert.Equal(new ushort[] { 4800, 12345 }, modbus.ReadBlockRegisters(0xC0, 0xB0, 2));
                 ushort[] block = modbus.ReadBlockRegisters(0xC0, 0, 125);
                 Assert.Equal(125, block.Length);
                 Assert.Equal(0x4C43, block[2]);
@@ -114,7 +114,7 @@ namespace Tests.CytaLio
                 settings.TimeRWIntervalms = 800;
                 DataCom.SetDevice(DataCom.ComType.RS485, settings);
                 Stopwatch watch = Stopwatch.StartNew();
-                Assert.Equal("48", Read(Direct(0x80)));
+                Assert.Equal("48", Read(Direct(0xB0)));
                 Assert.True(watch.ElapsedMilliseconds >= 800, watch.ElapsedMilliseconds + " ms");
             }
         }

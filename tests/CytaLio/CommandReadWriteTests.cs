@@ -29,12 +29,12 @@ namespace Tests.CytaLio
             using (StandIn psu = new StandIn())
             {
                 Command.comport = psu.Settings();
-                Command write = Register(0x83);
+                Command write = Register(0x85);
                 write.ActualData = "321";
                 write.Write();
                 Assert.Equal("Write successful", write.MessageStatus);
 
-                Command read = Register(0x83);
+                Command read = Register(0x85);
                 read.Read();
                 Assert.Equal("Read Successful", read.MessageStatus);
                 Assert.Equal("321", read.ActualData);
@@ -49,10 +49,10 @@ namespace Tests.CytaLio
                 Communication.InitializedRS485(psu.Settings(100));
                 ModBus2 modbus = new ModBus2 { maxCommandRetry = 3 };
                 byte[] data = new byte[2];
-                Assert.False(modbus.Func03_ReadHoldingRegisters(0xC5, 0x80, 1, ref data));
+                Assert.False(modbus.Func03_ReadHoldingRegisters(0xC5, 0xB0, 1, ref data));
                 Assert.Equal(3, psu.Frames.Length);
 
-                Assert.True(modbus.Func03_ReadHoldingRegisters(0xC0, 0x80, 1, ref data));
+                Assert.True(modbus.Func03_ReadHoldingRegisters(0xC0, 0xB0, 1, ref data));
                 Assert.Equal(new byte[] { 0x12, 0xC0 }, data);
                 Assert.Equal(4, psu.Frames.Length);
                 Communication.UnInitializedRS485();

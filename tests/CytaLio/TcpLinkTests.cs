@@ -16,7 +16,7 @@ namespace Tests.CytaLio
         private static Command Voltage() => new Command
         {
             Address = 0xC0,
-            Register = 0x80,
+            Register = 0xB0,
             DataSize = 1,
             DataFormat = new Direct(DataFormat.mode.DIRECT, 100),
             ReadFunctionCode = ModBus2.FunctionCode.ReadHoldingRegisters,

@@ -1514,17 +1514,17 @@ namespace TELRIRIX.Services
 
         public void ExtractStaticCommand()
         {
-            this.StaticCommands = CommandGenerator.GetPSUCommands(Command.CommandServicesCategory.Static);
+            this.StaticCommands = CommandGenerator.GetPSUCommands(Command.CommandServicesCategory.StaticInfo);
         }
 
         public void ExtractConfigurableCommand()
         {
-            this.ConfigurableCommands = CommandGenerator.GetPSUCommandSequence(Command.CommandServicesCategory.Configured);
+            this.ConfigurableCommands = CommandGenerator.GetPSUCommandSequence(Command.CommandServicesCategory.Configurable);
         }
 
         public void ExtractControlCommand()
         {
-            this.ControlCommands = CommandGenerator.GetPSUCommandSequence(Command.CommandServicesCategory.Control);
+            this.ControlCommands = CommandGenerator.GetPSUCommandSequence(Command.CommandServicesCategory.ControlRegisters);
         }
 
         public void ExtractAdvanceConfigCommand()
