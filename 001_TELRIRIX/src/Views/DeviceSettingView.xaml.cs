@@ -472,6 +472,7 @@ namespace TELRIRIX.Views
         {
             InitializeComponent();
             deviceSettingViewModel.ScannedDevices = new ScanDevices();
+            serialSettingControl.PropertyChanged += SerialSettingControl_PropertyChanged;
 
             deviceBackgroundWorker = new BackgroundWorker();
 
