@@ -121,6 +121,21 @@ namespace TELRIRIX.Views
             dataLoggingViewModel = new DataLoggingViewModel();
             this.DataContext = dataLoggingViewModel;
 
+            // The log grid's vertical scroll bar turns autoscroll back on when the pointer leaves
+            // it or lets it go; it exists once the grid's template is applied.
+            gridDataLog.Loaded += (sender, e) =>
+            {
+                ScrollViewer scrollViewer = gridDataLog.Template.FindName("DG_ScrollViewer", gridDataLog) as ScrollViewer;
+                System.Windows.Controls.Primitives.ScrollBar scrollBar = scrollViewer?.Template.FindName("PART_VerticalScrollBar", scrollViewer) as System.Windows.Controls.Primitives.ScrollBar;
+                if (scrollBar != null)
+                {
+                    scrollBar.MouseLeave -= Scrollbar_MouseLeave;
+                    scrollBar.MouseLeave += Scrollbar_MouseLeave;
+                    scrollBar.LostMouseCapture -= Scrollbar_MouseCaptureChanged;
+                    scrollBar.LostMouseCapture += Scrollbar_MouseCaptureChanged;
+                }
+            };
+
         }
         #endregion
 
