@@ -87,7 +87,7 @@ namespace TELRIRIX.Components
                         {
                             // Copy per flag, so the flags do not share one CommandSequence with
                             // the service or with each other.
-                            CommandSequence commandRef = commandSequence.CreateObjectDeepCopy<CommandSequence>();
+                            CommandSequence commandRef = XMLSerializer.CreateObjectDeepCopy(commandSequence);
                             // Register 170 gets its own flag so address changes can be written
                             // separately from the main configuration update.
                             if (commandRef.Register == 170)
@@ -100,7 +100,7 @@ namespace TELRIRIX.Components
                             // Register 171 gets its own flag so baud-rate changes can be written
                             // separately. Every other register falls into the general
                             // configuration list.
-                            if (commandRef.Register == 171)
+                            else if (commandRef.Register == 171)
                             {
                                 m_BasicParameters.BaudRateConfigChangeFlags = (new BasicConfigurationChangeFlag()
                                 {
@@ -122,7 +122,7 @@ namespace TELRIRIX.Components
                     if (MainCommandServices.CaseCommandService.AdvanceConfigurableCommands != null)
                         foreach (CommandSequence commandSequence in MainCommandServices.CaseCommandService.AdvanceConfigurableCommands)
                         {
-                            CommandSequence commandRef = commandSequence.CreateObjectDeepCopy<CommandSequence>();
+                            CommandSequence commandRef = XMLSerializer.CreateObjectDeepCopy(commandSequence);
                             BasicConfigurationChangeFlag ConfigFlag = (new BasicConfigurationChangeFlag()
                             {
                                 CommandReference = commandRef
