@@ -48,11 +48,13 @@ namespace TELRIRIX.Services
         #region Methods
         /// <summary>
         /// Runs on the worker thread. Progress reports carry the address tried and the command
-        /// read there, as ScanDevices reports them.
+        /// read there, as ScanDevices reports them. An abort asked during an earlier detection
+        /// does not carry over.
         /// </summary>
         public void Execute(BackgroundWorker worker)
         {
             Model = null;
+            m_IsAbort = false;
             Device configuredAddress = new Device
             {
                 Commands = m_Device.Commands,

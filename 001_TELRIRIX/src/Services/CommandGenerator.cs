@@ -14,6 +14,14 @@ namespace TELRIRIX.Services
         private static Device m_ActiveDevice;
 
         /// <summary>
+        /// The device set last.
+        /// </summary>
+        public static Device ActiveDevice
+        {
+            get { return m_ActiveDevice; }
+        }
+
+        /// <summary>
         /// The device whose commands the next calls hand out.
         /// </summary>
         public static void SetDevice(Device device)

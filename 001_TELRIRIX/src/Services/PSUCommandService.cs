@@ -151,6 +151,7 @@ namespace TELRIRIX.Services
 
                         msg += msg1 + Environment.NewLine;
                         temp.AddRange(tempValues);
+                        BlackBoxData.AddRange(tempValues);
                         #endregion
 
                         // The error flag comes from the connection layer after the read, not from
@@ -253,6 +254,8 @@ namespace TELRIRIX.Services
 
                     if (cmdSeq != null)
                     {
+                        if (cmdSeq.Data == null)
+                            cmdSeq.InitializedData();
                         if (cmdSeq.Data != null)
                         {
                             // A data buffer of length 0 or 1 is re-initialized first, so that
