@@ -15,16 +15,12 @@ namespace Tests.TELRIRIX
         [Fact]
         public void BlackBoxIsDecodedIntoItsParametersAndALostPsuIsReported()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             {
                 BlackBoxService blackBox = new BlackBoxService { Page = 1 };
                 using (StandIn psu = new StandIn())
                 {
-                    MainViewModel main = new MainViewModel();
-                    main.GetSpecificDevice("FCM10KW-N-P");
-                    CommandGenerator.SetDevice(main.ActiveDevice);
-                    DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
-                    new MainCommandServices(0xC0);
+                    app.Start(psu);
 
                     blackBox.InitializeBlackBoxParameter();
                     Assert.Equal(37, blackBox.BlackBoxParameters.Count);

@@ -15,13 +15,9 @@ namespace Tests.TELRIRIX
     [Collection("Bus")]
     public class DataLoggingTests
     {
-        private static DataLoggingViewModelBase Start(StandIn psu)
+        private static DataLoggingViewModelBase Start(AppFolder app, StandIn psu)
         {
-            MainViewModel main = new MainViewModel();
-            main.GetSpecificDevice("FCM10KW-N-P");
-            CommandGenerator.SetDevice(main.ActiveDevice);
-            DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
-            new MainCommandServices(0xC0);
+            app.Start(psu);
 
             CommandSequenceService service = MainCommandServices.MainCommandSequenceService;
             service.IsPolled = service.IsAbort = service.IsSingleExecutionComplete = false;
@@ -64,10 +60,10 @@ namespace Tests.TELRIRIX
         [Fact]
         public void APassLogsTheSelectedValuesInOrderAndContinuousRunsUntilAborted()
         {
-            using (AppFolder folder = new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn())
             {
-                DataLoggingViewModelBase logging = Start(psu);
+                DataLoggingViewModelBase logging = Start(app, psu);
                 logging.LogFileName = Path.Combine(Directory.GetCurrentDirectory(), "log.csv");
                 logging.EnableDataLogToFile = true;
                 logging.CreateHeaderForMultipleRegister();
@@ -98,10 +94,10 @@ namespace Tests.TELRIRIX
         [Fact]
         public void SequenceIsSavedAndLoadedBack()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn())
             {
-                DataLoggingViewModelBase logging = Start(psu);
+                DataLoggingViewModelBase logging = Start(app, psu);
                 logging.ActiveIndex = 2;
                 logging.MoveSequenceUp();
                 logging.DeviceAddress = "C5";

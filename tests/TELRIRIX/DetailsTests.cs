@@ -16,15 +16,11 @@ namespace Tests.TELRIRIX
     [Collection("Bus")]
     public class DetailsTests
     {
-        private static MainCommandServices Start(StandIn psu)
+        private static MainCommandServices Start(AppFolder app, StandIn psu)
         {
-            MainViewModel main = new MainViewModel();
-            main.GetSpecificDevice("FCM10KW-N-P");
-            CommandGenerator.SetDevice(main.ActiveDevice);
-            DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
-            MainCommandServices services = new MainCommandServices(0xC0);
-            Poll(services);
-            return services;
+            app.Start(psu);
+            Poll(app.Services);
+            return app.Services;
         }
 
         private static void Poll(MainCommandServices services)
@@ -75,10 +71,10 @@ namespace Tests.TELRIRIX
         [Fact]
         public void ReadingsAndInformationComeFromThePolledCommands()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn())
             {
-                MainCommandServices services = Start(psu);
+                MainCommandServices services = Start(app, psu);
                 DetailsViewModel details = new DetailsViewModel();
                 MainCommandServices.CaseCommandService.MonitoringCommands.ForEach(details.BasicParameters.RefreshParameters);
                 Assert.Equal(48, details.BasicParameters.OutputVoltage);
@@ -108,13 +104,13 @@ namespace Tests.TELRIRIX
         [Fact]
         public void ChangedTrimIsWrittenAndVerifiedAndARefusedWriteFails()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             {
                 MainCommandServices services;
                 PsuConfigurableParameters parameters;
                 using (StandIn psu = new StandIn())
                 {
-                    services = Start(psu);
+                    services = Start(app, psu);
                     parameters = Configuration();
                     Assert.Equal(48, parameters.VRefTrim);
                     Assert.Equal(0xC0, parameters.DeviceAddress);
@@ -143,10 +139,10 @@ namespace Tests.TELRIRIX
         [Fact]
         public void AddressChangeLeavesThePsuAnsweringAtTheNewAddress()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn())
             {
-                MainCommandServices services = Start(psu);
+                MainCommandServices services = Start(app, psu);
                 PsuConfigurableParameters parameters = Configuration();
                 parameters.DeviceAddress = 0xC5;
                 parameters.UpdateAddressFlag();
@@ -167,10 +163,10 @@ namespace Tests.TELRIRIX
         [Fact]
         public void Profile2WritesTheFirstFourVprogRegistersOnly()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn())
             {
-                MainCommandServices services = Start(psu);
+                MainCommandServices services = Start(app, psu);
                 PsuConfigurableParameters parameters = Configuration();
                 Assert.True(parameters.IsVprogUpdateEnable);
                 parameters.ConfigProfile = 2;

@@ -38,18 +38,16 @@ namespace Tests.TELRIRIX
         [Fact]
         public void CommandsAreLoadedThenReadAndWrittenByHand()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn())
             {
-                MainViewModel main = new MainViewModel();
-                main.GetSpecificDevice("FCM10KW-N-P");
+                MainViewModel main = app.Start(psu);
                 DebuggerViewModel debugger = new DebuggerViewModel();
                 Assert.False(debugger.LoadCommands(new List<Command>()));
                 Assert.Empty(debugger.CaseCommands);
                 Assert.True(debugger.LoadCommands(main.CommandList));
                 Assert.Equal(main.CommandList.Count, debugger.CaseCommands.Count);
 
-                DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
                 Command trim = debugger.CaseCommands.First(cmd => cmd.Name == "VREF TRIM");
                 trim.Address = 0xC0;
                 trim.ExecuteRead();

@@ -14,23 +14,13 @@ namespace Tests.TELRIRIX
     [Collection("Bus")]
     public class PsuServicesTests
     {
-        private static MainViewModel Start(StandIn psu, byte address = 0xC0)
-        {
-            MainViewModel model = new MainViewModel();
-            Assert.True(model.GetSpecificDevice("FCM10KW-N-P"));
-            CommandGenerator.SetDevice(model.ActiveDevice);
-            DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
-            new MainCommandServices(address);
-            return model;
-        }
-
         [Fact]
         public void AutoDetectionFindsThePsuOrReportsOffline()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn("C1"))
             {
-                MainViewModel model = Start(psu);
+                MainViewModel model = app.Start(psu);
                 BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
                 AutoDetection detection = new AutoDetection(0xC1, 0, model.ActiveDevice);
                 detection.Execute(worker);
@@ -49,10 +39,10 @@ namespace Tests.TELRIRIX
         [Fact]
         public void PollingGivesEachMonitoringCommandItsValue()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn("C0,C1"))
             {
-                Start(psu);
+                app.Start(psu);
                 MainCommandServices services = new MainCommandServices(0xC0);
                 services.ExecuteStandardBlockData();
                 services.UpdateCaseMonitoringCommand();
@@ -77,10 +67,10 @@ namespace Tests.TELRIRIX
         [Fact]
         public void OutputIsSwitchedOnAndOffAndReadBack()
         {
-            using (new AppFolder())
+            using (AppFolder app = new AppFolder())
             using (StandIn psu = new StandIn())
             {
-                MainViewModel model = Start(psu);
+                MainViewModel model = app.Start(psu);
                 MainCommandServices services = new MainCommandServices(0xC0);
                 foreach (bool on in new[] { true, false })
                 {
