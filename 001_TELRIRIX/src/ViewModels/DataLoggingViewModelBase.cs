@@ -110,20 +110,12 @@ namespace TELRIRIX.ViewModels
 
         #region Command selection
         /// <summary>
-        /// Every command of the active device, by services category.
-        /// </summary>
-        private static IEnumerable<Command.CommandServicesCategory> Categories
-        {
-            get { return Enum.GetValues(typeof(Command.CommandServicesCategory)).Cast<Command.CommandServicesCategory>(); }
-        }
-
-        /// <summary>
         /// Builds the "HEX:Name" list of the active device's commands whose text holds
         /// SeachCommandString, in any case.
         /// </summary>
         public void IntializedCommandList()
         {
-            CommandListSelection = Categories.SelectMany(CommandGenerator.GetPSUCommands)
+            CommandListSelection = (CommandGenerator.ActiveDevice?.Commands ?? new List<Command>())
                 .Select(cmd => cmd.Register.ToString("X4") + ":" + cmd.Name)
                 .Where(item => item.IndexOf(SeachCommandString, StringComparison.OrdinalIgnoreCase) >= 0)
                 .ToList();
@@ -135,12 +127,12 @@ namespace TELRIRIX.ViewModels
         /// </summary>
         public void AddSelectedRegisterToSequenceList(int[] registers)
         {
-            List<CommandSequence> commands = Categories.SelectMany(CommandGenerator.GetPSUCommandSequence).ToList();
             foreach (int register in registers)
             {
-                CommandSequence command = commands.FirstOrDefault(cmd => cmd.Register == register);
-                if (command == null)
+                Command source = CommandGenerator.ActiveDevice?.Commands?.FirstOrDefault(cmd => cmd.Register == register);
+                if (source == null)
                     continue;
+                CommandSequence command = CommandGenerator.GetPSUCommandSequence(source.ServicesCategory).First(cmd => cmd.Register == register);
                 command.Address = MainCommandServices.CaseCommandService?.DeviceAddress ?? command.Address;
                 command.Delay = PollingDelay;
                 command.Select = true;
