@@ -208,7 +208,7 @@ namespace CytaLio
         }
 
         /// <summary>
-        /// Does nothing if no interface was ever selected.
+        /// Closes the interface, if one was ever selected; the link is not connected afterwards.
         /// </summary>
         public static void Close()
         {
