@@ -137,8 +137,7 @@ namespace CytaLio
 
                 if (IsConnected)
                 {
-                    // Unlike Communication, the error flag is cleared at the start of every
-                    // request.
+                    // The error flag is cleared at the start of every request.
                     isError = false;
                     if (!mainComInterface.SendRequest(writeArray, ref readArray, ref errorMessage, timeIntervalms))
                     {

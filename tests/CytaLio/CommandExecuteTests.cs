@@ -49,6 +49,9 @@ namespace Tests.CytaLio
                 single.ExecuteWrite();
                 Assert.False(single.IsError, single._ErrorComLog);
                 Assert.Equal("12.34", Read(Direct(0x85)));
+                single.ActualData = "40.05";
+                single.ExecuteWrite();
+                Assert.Equal("40.05", Read(Direct(0x85)));
 
                 Command pair = Direct(60, 1, 2);
                 pair.ActualData = "70000";

@@ -717,8 +717,9 @@ namespace CytaLio.ModbusProtocol
                 // A write (0x15) is echoed whole. A read reply carries, per record, a length byte, a
                 // reference-type byte and two bytes per register, plus 5 framing bytes.
                 int responseLength = 5;
-                foreach (RecordFile recordFile in recordFileParameters)
-                    responseLength += 2 + 2 * recordFile.Lenght;
+                if (recordFileParameters != null)
+                    foreach (RecordFile recordFile in recordFileParameters)
+                        responseLength += 2 + 2 * recordFile.Lenght;
                 byte[] response = new byte[functionCode == FunctionCode.WriteFileRecord ? message.Length : responseLength];
 
                 this.SendMessagesString = "TX: " + GetBytesString(message);

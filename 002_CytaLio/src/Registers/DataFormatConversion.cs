@@ -354,9 +354,10 @@ namespace CytaLio.Registers
             {
                 Byte[] bytes = new Byte[2];
                 
-                // The cast truncates toward zero, not rounds. Example: 1.239 with multiplier 100
-                // becomes 123.
-                int num = (int)(x * multiplier);
+                // Rounded to 6 decimals first, so that a value given at the register's resolution
+                // is kept (40.05 * 100 is 4004.999... in binary); the cast then truncates toward
+                // zero, not rounds. Example: 1.239 with multiplier 100 becomes 123.
+                int num = (int)Math.Round(x * multiplier, 6);
                 ushort nnum = (ushort)num;
 
                 bytes[1] = (Byte)(Byte.MaxValue & nnum);
@@ -370,7 +371,7 @@ namespace CytaLio.Registers
             {
                 Byte[] bytes = new Byte[2];
 
-                int num = (int)(x * multiplier);
+                int num = (int)Math.Round(x * multiplier, 6);
 
                 // Only the low 16 bits of num are kept. A negative value comes out as its
                 // two's-complement bytes, e.g. -1 gives {0xFF, 0xFF}.
@@ -391,7 +392,7 @@ namespace CytaLio.Registers
             {
                 Byte[] bytes = new Byte[4];
 
-                UInt32 num = (UInt32)(x * multiplier);
+                UInt32 num = (UInt32)Math.Round(x * multiplier, 6);
 
                 Byte temp1 = (Byte)(num >> 24);
                 Byte temp2 = (Byte)(num >> 16);
@@ -418,7 +419,7 @@ namespace CytaLio.Registers
 
                 // Truncates toward zero before splitting into big-endian bytes, byte 0 being the
                 // highest.
-                Int32 num = (Int32)(x * multiplier);
+                Int32 num = (Int32)Math.Round(x * multiplier, 6);
 
                 Byte temp1 = (Byte)(num >> 24);
                 Byte temp2 = (Byte)(num >> 16);
