@@ -58,6 +58,20 @@ namespace Tests.TELRIRIX
         }
 
         /// <summary>
+        /// BasicConfigUserControl.BtnUpdate_Click: stage the changed values.
+        /// </summary>
+        private static void Update(PsuConfigurableParameters parameters)
+        {
+            parameters.UpdateConfigParameters();
+            if (parameters.IsAdvanceConfigUpdateEnable)
+            {
+                parameters.UpdateAdvanceConfigParameters();
+                parameters.SetAdvanceCommandListBaseOnActiveProfile();
+            }
+            parameters.IsUpdateSuccessful = true;
+        }
+
+        /// <summary>
         /// MainWindow.ExecuteWriteConfiguration: write, read back, verify.
         /// </summary>
         private static void WriteConfiguration(MainCommandServices services, PsuConfigurableParameters parameters)
@@ -117,19 +131,21 @@ namespace Tests.TELRIRIX
 
                     parameters.VRefTrim = 50.5;
                     parameters.UpdateConfigFlagNumericParameters(133);
-                    parameters.UpdateConfigParameters();
-                    parameters.IsUpdateSuccessful = true;
+                    Assert.Equal(2, parameters.CompensationType);
+                    parameters.CompensationType = 3;
+                    parameters.UpdateConfigFlagNumericParameters(17408);
+                    Update(parameters);
                     WriteConfiguration(services, parameters);
                     Assert.True(parameters.IsUpdateSuccessful, parameters.GetUpdateSummaryStatus());
                     Assert.Contains("VREF TRIM (0x0085): written 50.5, read back 50.5 - OK", parameters.GetUpdateSummaryStatus());
-                    Assert.Single(psu.Frames, frame => frame.Contains(" 06 "));
+                    Assert.Contains("COMPENSATION TYPE (0x4400): written 3, read back 3 - OK", parameters.GetUpdateSummaryStatus());
+                    Assert.Equal(2, psu.Frames.Count(frame => frame.Contains(" 06 ")));
                     parameters.ResetConfigurationUpdateFlags();
                 }
 
                 parameters.IRefTrim = 210;
                 parameters.UpdateConfigFlagNumericParameters(134);
-                parameters.UpdateConfigParameters();
-                parameters.IsUpdateSuccessful = true;
+                Update(parameters);
                 WriteConfiguration(services, parameters);
                 Assert.False(parameters.IsUpdateSuccessful);
                 Assert.Contains("IREF TRIM (0x0086): written 210, read back 200 - FAILED", parameters.GetUpdateSummaryStatus());
@@ -172,13 +188,10 @@ namespace Tests.TELRIRIX
                 parameters.ConfigProfile = 2;
                 parameters.VprogRescaleMax = 6;
                 parameters.VprogTurnOnPoint = 4;
+                // TxtVprogTurnOnPoint_TextChanged's flags.
                 foreach (ushort register in new ushort[] { 140, 141, 142, 143, 144 })
                     parameters.UpdateAdvanceConfigFlagNumericParameters(register);
-                parameters.IsAdvanceConfigUpdateEnable = true;
-                parameters.UpdateConfigParameters();
-                parameters.UpdateAdvanceConfigParameters();
-                parameters.SetAdvanceCommandListBaseOnActiveProfile();
-                parameters.IsUpdateSuccessful = true;
+                Update(parameters);
                 WriteConfiguration(services, parameters);
 
                 Assert.True(parameters.IsUpdateSuccessful, parameters.GetUpdateSummaryStatus());

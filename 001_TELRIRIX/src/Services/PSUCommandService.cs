@@ -406,6 +406,7 @@ namespace TELRIRIX.Services
 
                             #endregion Data Storage Update
                         }
+                        ExecuteExtendedBlockData();
                     }
                     catch (Exception ex)
                     {
@@ -427,6 +428,29 @@ namespace TELRIRIX.Services
                 IsError = true;
                 ErrorMessage = "Modbus Class Interface is null";
             }
+        }
+
+        /// <summary>
+        /// Reads the PSU's 0x44xx registers that the commands cover (the compensation type) into
+        /// server 1 in one block read, the way the standard block fills server 0.
+        /// </summary>
+        private void ExecuteExtendedBlockData()
+        {
+            CommandDataServer dServer = CommandDataServers[1];
+            List<Command> extendedCommands = StaticCommands.Concat(ConfigurableCommands).Concat(AdvanceConfigurableCommands)
+                .Where(cmd => (cmd.Register >> 8) == dServer.ExtendedLocationAddress).ToList();
+            if (extendedCommands.Count == 0)
+                return;
+
+            ushort startAddress = (ushort)extendedCommands.Min(cmd => cmd.Register & 0xff);
+            ushort endAddress = (ushort)extendedCommands.Max(cmd => (cmd.Register & 0xff) + cmd.DataSize);
+            ushort[] tempValues = modBus.ReadBlockRegisters(DeviceAddress, (ushort)((dServer.ExtendedLocationAddress << 8) | startAddress), (ushort)(endAddress - startAddress));
+            SetPollingDelay(PollingDelay);
+
+            this.ErrorMessage += Environment.NewLine + $"{System.DateTime.Now.TimeOfDay} | {"RX: " + modBus.SendMessagesString} | {"TX: " + modBus.ReadMessagesString}";
+            this.IsError |= DataCom.isError;
+            for (int i = 0; i < tempValues.Length; i++)
+                dServer.DataStorage[startAddress + i] = tempValues[i];
         }
 
 

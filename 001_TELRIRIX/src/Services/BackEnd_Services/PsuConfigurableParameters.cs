@@ -210,7 +210,7 @@ namespace TELRIRIX.Services.BackEnd_Services
         {
             BasicConfigurationChangeFlag flag = FindFlag(AdvanceConfigurationChangeFlags, register);
             if (flag != null)
-                flag.CommandReference.Select = true;
+                flag.CommandReference.Select = IsAdvanceConfigUpdateEnable = true;
         }
 
         /// <summary>
@@ -261,6 +261,7 @@ namespace TELRIRIX.Services.BackEnd_Services
 
         public void ResetAdvanceConfigurationFlags()
         {
+            IsAdvanceConfigUpdateEnable = false;
             ResetFlags(AdvanceConfigurationChangeFlags, MainCommandServices.CaseCommandService.AdvanceConfigurableCommands);
         }
 
