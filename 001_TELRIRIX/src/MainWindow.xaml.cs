@@ -71,6 +71,8 @@ namespace TELRIRIX
 
                 DeviceSettingViewUserControl.DeviceSettingSaved += DeviceSettingViewUserControl_DeviceSettingSaved;
                 FirmwareUpdateViewUserControl.FWUpdateOfflineCompleted += FirmwareUpdateViewUserControl_FWUpdateOfflineCompleted;
+                DetailViewUserControl.TabSelectionChanged += DetailViewUserControl_TabSelectionChanged;
+                DataLoggingViewUserControl.ResetCounterTriggered += DataLoggingViewUserControl_ResetCounterTriggered;
 
                 this.MouseDown += Window_MouseDown;
 
@@ -287,6 +289,7 @@ namespace TELRIRIX
                             {
                                 modelReference.MainAppSetting.DeviceAddress = autodetect.DeviceAddress;
                                 mainCommandServices.SetAddress(autodetect.DeviceAddress);
+                                DebuggerViewUserControl.DeviceAddress = autodetect.DeviceAddress;
                                 CommandGenerator.SetDevice(modelReference.ActiveDevice);
                                 DeviceSettingViewUserControl.SelectDeviceFromList(modelReference.ActiveDevice.ConfigDisplayName);
 
@@ -729,6 +732,7 @@ namespace TELRIRIX
                 isPolled = false;
                 mainCommandServices.IsPolled = false;
                 SetRefreshButtonImage(isPolled);
+                SetOnlineMode(AutoDetection.UIMode.OfflineMode);
                 if (isAbort)
                 {
                     isAbort = false;
@@ -1063,6 +1067,16 @@ namespace TELRIRIX
                 DebuggerViewUserControl.UpdateSerialOutput("Device Setting Save Events Error: " + ex.Message);
             }
 
+        }
+
+        private void DetailViewUserControl_TabSelectionChanged(object sender, EventArgs e)
+        {
+            isDetailTabChange = true;
+        }
+
+        private void DataLoggingViewUserControl_ResetCounterTriggered(object sender, EventArgs e)
+        {
+            MainCommandServices.MainCommandSequenceService.ResetSampleNumber();
         }
 
         private void DeviceSettingViewUserControl_DeviceSettingSaved(object sender, EventArgs e)

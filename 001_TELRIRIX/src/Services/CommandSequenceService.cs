@@ -72,6 +72,14 @@ namespace TELRIRIX.Services
             IsSingleExecutionComplete = true;
             worker?.ReportProgress(100);
         }
+
+        /// <summary>
+        /// The next row is sample 1 again, as when a new log file is chosen.
+        /// </summary>
+        public void ResetSampleNumber()
+        {
+            m_SampleNumber = 0;
+        }
         #endregion
     }
 }
