@@ -405,8 +405,8 @@ namespace TELRIRIX.Services
                             }
 
                             #endregion Data Storage Update
+                            ExecuteExtendedBlockData();
                         }
-                        ExecuteExtendedBlockData();
                     }
                     catch (Exception ex)
                     {
@@ -432,7 +432,8 @@ namespace TELRIRIX.Services
 
         /// <summary>
         /// Reads the PSU's 0x44xx registers that the commands cover (the compensation type) into
-        /// server 1 in one block read, the way the standard block fills server 0.
+        /// server 1 in one block read, the way the standard block fills server 0; called only
+        /// when the standard block was read, so a silent link is not retried once more.
         /// </summary>
         private void ExecuteExtendedBlockData()
         {
