@@ -109,20 +109,18 @@ namespace CytaLio
                 string res = "0000";
                 if (value != null)
                 {
-                    // res is computed but never used afterwards; only the value parsed below
-                    // decides Register.
+                    // Only the first four digits are kept.
                     if (value.Length > 4)
                         res = value.Substring(0, 4);
                     else res = value;
                 }
 
-                // Text that is not pure hex sets Register to 0 instead of throwing. Hex text
-                // longer than four digits still overflows ushort.Parse and throws.
-                if (IsStringInHexFormat(value))
+                // Text that is not pure hex sets Register to 0 instead of throwing.
+                if (IsStringInHexFormat(res))
                 {
                     try
                     {
-                        Register = ushort.Parse(value, NumberStyles.AllowHexSpecifier);
+                        Register = ushort.Parse(res, NumberStyles.AllowHexSpecifier);
                     }
                     catch (Exception ex)
                     {
@@ -680,15 +678,24 @@ namespace CytaLio
                         string reString = hexString.TrimStart().TrimEnd();
                         if (reString.Contains(" "))
                         {
-                            // Tokens split on single spaces; doubled spaces produce empty tokens,
-                            // and byte.Parse throws on those.
-                            string[] Array_string = reString.Split(' ');
+                            // Tokens split on spaces, doubled ones included. A token that is not
+                            // a hex byte yields two zero bytes, as unparseable unspaced input does.
+                            string[] Array_string = reString.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                             if (!(Array_string.Length < 1))
                             {
-                                foreach (var element in Array_string.ToList())
+                                try
                                 {
-                                    returnedValue.Add(byte.Parse(element, NumberStyles.AllowHexSpecifier));
+                                    foreach (var element in Array_string.ToList())
+                                    {
+                                        returnedValue.Add(byte.Parse(element, NumberStyles.AllowHexSpecifier));
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                    returnedValue.Clear();
+                                    returnedValue.Add(0);
+                                    returnedValue.Add(0);
                                 }
                             }
                         }
@@ -882,6 +889,7 @@ namespace CytaLio
                     }
                     catch (Exception ex)
                     {
+                        this.IsError = true;
                         _ErrorComLog = ex.Message;
                     }
                     // As in Read, Data is overwritten whether or not the transfer succeeded; check
@@ -940,6 +948,7 @@ namespace CytaLio
                     }
                     catch (Exception ex)
                     {
+                        this.IsError = true;
                         _ErrorComLog = ex.Message;
                     }
 

@@ -50,13 +50,12 @@ namespace CytaLio
                     else convertString = value;
                 }
 
-                // The whole value is parsed, not the truncated text, so more than two hex digits
-                // overflows Byte.Parse and throws after Address is set to 0xE0.
-                if (Command.IsStringInHexFormat(value))
+                // Only the first two hex digits are parsed.
+                if (Command.IsStringInHexFormat(convertString))
                 {
                     try
                     {
-                        Address = Byte.Parse(value, System.Globalization.NumberStyles.AllowHexSpecifier);
+                        Address = Byte.Parse(convertString, System.Globalization.NumberStyles.AllowHexSpecifier);
                     }
                     catch (Exception ex)
                     {

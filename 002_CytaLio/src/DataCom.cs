@@ -28,7 +28,11 @@ namespace CytaLio
         {
             get { return errorMsg; }
         }
-        public static bool IsError { get; set; }
+        public static bool IsError
+        {
+            get { return isError; }
+            set { isError = value; }
+        }
         public static bool IsConnected { get; set; }
         /// <summary>
         /// Setting this creates a fresh interface object, which drops any settings given earlier
@@ -124,8 +128,8 @@ namespace CytaLio
         }
 
         /// <summary>
-        /// The caller's errorMessage is replaced with errorMsg at the end. After a success, that
-        /// may be the message from an earlier failure.
+        /// The caller's errorMessage is replaced with errorMsg at the end: empty after a success,
+        /// the reason after a failure.
         /// </summary>
         public static void SendRequest(byte[] writeArray, ref byte[] readArray, ref string errorMessage, int timeIntervalms = 10)
         {
@@ -137,8 +141,9 @@ namespace CytaLio
 
                 if (IsConnected)
                 {
-                    // The error flag is cleared at the start of every request.
+                    // The error flag and message are cleared at the start of every request.
                     isError = false;
+                    errorMsg = string.Empty;
                     if (!mainComInterface.SendRequest(writeArray, ref readArray, ref errorMessage, timeIntervalms))
                     {
                         isError = true;
@@ -165,8 +170,8 @@ namespace CytaLio
         }
 
         /// <summary>
-        /// Serial connections go through DeviceSerial's record-specific request. The outcome of
-        /// that call does not update isError or errorMsg here.
+        /// Serial connections go through DeviceSerial's record-specific request. A failure sets
+        /// isError and errorMsg, as SendRequest does.
         /// </summary>
         public static void SendRequestForRecord(byte[] writeArray, ref byte[] readArray, ref string errorMessage, int timeIntervalms = 10)
         {
@@ -179,13 +184,16 @@ namespace CytaLio
                 if (IsConnected)
                 {
                     isError = false;
+                    errorMsg = string.Empty;
                     if(DeviceComType == ComType.RS485)
                     {
                         DeviceSerial serialPort = mainComInterface as DeviceSerial;
-                        serialPort.SendRequestForRecord(writeArray, ref readArray, ref errorMessage,timeIntervalms);
+                        isError = !serialPort.SendRequestForRecord(writeArray, ref readArray, ref errorMessage,timeIntervalms);
                     }
                     else
-                    mainComInterface.SendRequest(writeArray, ref readArray, ref errorMessage, timeIntervalms);
+                    isError = !mainComInterface.SendRequest(writeArray, ref readArray, ref errorMessage, timeIntervalms);
+                    if (isError)
+                        errorMsg = mainComInterface.ErrMEssage;
                 }
                 else
                 {

@@ -155,7 +155,7 @@ namespace CytaLio
                         Address = address,
                         Register = command.Register,
                         Name = command.Name,
-                        Transaction = command.Transaction,
+                        Transaction = transaction,
                         DataFormat = command.DataFormat,
                         DataSize = command.DataSize,
                         Enabled = enabled
@@ -284,6 +284,7 @@ namespace CytaLio
                     }
                     catch (Exception ex)
                     {
+                        DataCom.Close();
                         throw ex;
                     }
                     DataCom.Close();

@@ -25,9 +25,9 @@ namespace CytaLio
         public List<ushort> Data { get; set; }
 
         /// <summary>
-        /// registerData[0] is taken as a byte count. For example, 79 gives length 39, so words are
-        /// read from index pairs 2-3 up to 38-39, making 19 words, high byte first. Null or
-        /// shorter-than-three input leaves Data as it was.
+        /// registerData is one sub-response: its length (the type byte and the data), the type,
+        /// then the data. For example, a length of 79 gives 39 words, read from index pairs 2-3 up
+        /// to 78-79, high byte first. Null or shorter-than-three input leaves Data as it was.
         /// </summary>
         public void ExtractResponseData(byte[] registerData)
         {
@@ -41,7 +41,7 @@ namespace CytaLio
                     {
                         length = Convert.ToInt32(registerData[0] - 1) / 2;
                         Data = new List<ushort>();
-                        for (int index = 2; index < length; index += 2)
+                        for (int index = 2; index < 2 + 2 * length; index += 2)
                         {
                             ushort ubData = (ushort)registerData[index];
                             ushort lbData = (ushort)registerData[index + 1];

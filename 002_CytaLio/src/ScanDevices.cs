@@ -221,13 +221,13 @@ namespace CytaLio
                 if (this.DeviceReference != null)
                 {
 
-                    // With no port settings the first port name reported by the system is used; an
-                    // empty port array throws on ports[0].
+                    // With no port settings the first port name reported by the system is used; with
+                    // no port at all the scan finds nothing.
                     if (portSettings == null)
                     {
                         //Get Ports Name from Windows OS machine
                         ports = DeviceSerial.GetPortNames();
-                        if (ports != null)
+                        if (ports != null && ports.Length > 0)
                         {
                             portSettings = new Comports();
                             portSettings.PortName = ports[0];

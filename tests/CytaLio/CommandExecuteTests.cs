@@ -59,6 +59,9 @@ namespace Tests.CytaLio
                 Assert.False(pair.IsError, pair._ErrorComLog);
                 Assert.Equal("70000", Read(Direct(60, 1, 2)));
                 Assert.Contains(psu.Frames, f => f.StartsWith("C0 10 00 3C 00 02 04 00 01 11 70"));
+                pair.Data = null;
+                pair.ExecuteWrite();
+                Assert.True(pair.IsError);
             }
         }
 
@@ -89,6 +92,24 @@ namespace Tests.CytaLio
                 ushort[] block = modbus.ReadBlockRegisters(0xC0, 0, 125);
                 Assert.Equal(125, block.Length);
                 Assert.Equal(0x4C43, block[2]);
+                DataCom.Close();
+            }
+        }
+
+        [Fact]
+        public void WriteMultipleSendsWholeValueListsOnly()
+        {
+            using (StandIn psu = new StandIn())
+            {
+                DataCom.SetDevice(DataCom.ComType.RS485, psu.Settings());
+                DataCom.Initialized();
+                ModBusInterface modbus = new ModBusInterface();
+                short[] echo = new short[1];
+                Assert.True(modbus.Func16_WriteMultipleRegister(0xC0, 0x90, 2, new ushort[] { 5, 6 }, ref echo), modbus.modbusStatus);
+                Assert.False(modbus.Func16_WriteMultipleRegister(0xC0, 0x90, 2, new ushort[] { 9 }, ref echo));
+                Assert.Equal(new ushort[] { 5, 6 }, modbus.ReadBlockRegisters(0xC0, 0x90, 2));
+                Assert.True(modbus.Func16_WriteMultipleRegister(0xC0, 0x90, 2, null, ref echo), modbus.modbusStatus);
+                Assert.Equal(new ushort[] { 0, 0 }, modbus.ReadBlockRegisters(0xC0, 0x90, 2));
                 DataCom.Close();
             }
         }

@@ -58,5 +58,26 @@ namespace Tests.CytaLio
                 Communication.UnInitializedRS485();
             }
         }
+
+        [Fact]
+        public void ModBus2ReportsWritesReadsAndRecordsAsTheyWent()
+        {
+            using (StandIn psu = new StandIn())
+            {
+                Communication.InitializedRS485(psu.Settings(100));
+                ModBus2 modbus = new ModBus2 { maxCommandRetry = 1 };
+                short[] echo = new short[1];
+                Assert.True(modbus.Func16_WriteMultipleRegister(0xC0, 0x90, 2, new ushort[] { 7, 8 }, ref echo), modbus.modbusStatus);
+                byte[] data = new byte[4];
+                Assert.True(modbus.Read(ModBus2.FunctionCode.ReadHoldingRegisters, 0xC0, 0x90, 2, ref data));
+                Assert.Equal(new byte[] { 0, 7, 0, 8 }, data);
+                Assert.False(modbus.Read(ModBus2.FunctionCode.ReadHoldingRegisters, 0xC5, 0x90, 2, ref data));
+
+                short[] values = null;
+                Assert.True(modbus.Func20_ReadFileRecord(0xC0, 0, new[] { new RecordFile(6, 3, 0, 2) }, ref values), modbus.modbusStatus);
+                Assert.Equal(new short[] { 0x0100, 0x0101 }, values);
+                Communication.UnInitializedRS485();
+            }
+        }
     }
 }

@@ -34,6 +34,12 @@ namespace Tests.CytaLio
 
                 DataCom.SendRequest(null, ref reply, ref message);
                 Assert.True(DataCom.isError);
+                Assert.True(DataCom.IsError);
+                DataCom.SendRequestForRecord(null, ref reply, ref message);
+                Assert.True(DataCom.isError);
+                DataCom.SendRequest(m_Request, ref reply, ref message);
+                Assert.False(DataCom.IsError);
+                Assert.Equal("", message);
 
                 DataCom.Close();
                 Assert.False(DataCom.IsConnected);

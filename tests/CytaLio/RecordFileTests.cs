@@ -34,6 +34,10 @@ namespace Tests.CytaLio
                 List<ushort> read = new Device { Address = 0xC0 }.GetFileSingleRecordFromDevice(new RecordFile(6, 5, 10, 3), out bool isError, out string message);
                 Assert.False(isError, message);
                 Assert.Equal(words, read);
+
+                RecordFile parsed = new RecordFile();
+                parsed.ExtractResponseData(new byte[] { 7, 6, 0x12, 0x34, 0xAB, 0xCD, 0x00, 0x01 });
+                Assert.Equal(words, parsed.Data);
             }
         }
     }

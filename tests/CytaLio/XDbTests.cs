@@ -45,5 +45,29 @@ namespace Tests.CytaLio
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void AnyFileNameOpensAndARenamedFileKeepsItsObjects()
+        {
+            string file = "1 XDbTest" + Process.GetCurrentProcess().Id + ".xml", renamed = "Renamed" + file;
+            try
+            {
+                XDbBase.OpenDb(file);
+                Assert.True(XDbBase.DbIsEmpty);
+                new Comports("COM5").Save();
+                File.Move(file, renamed);
+
+                XDbBase.OpenDb(renamed);
+                Assert.Equal("COM5", Assert.Single(XDbBase.Search<Comports>("PortName='COM5'")).PortName);
+                XDbBase.GetSingle<Comports>(c => true).Delete();
+                Assert.True(XDbBase.DbIsEmpty);
+            }
+            finally
+            {
+                XDbBase.CloseDb();
+                File.Delete(file);
+                File.Delete(renamed);
+            }
+        }
     }
 }

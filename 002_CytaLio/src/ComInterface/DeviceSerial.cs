@@ -36,11 +36,13 @@ namespace CytaLio.ComInterface
 
         #region . Methods .
         /// <summary>
-        /// Starts from a new SerialPort, so OpenPort always sees a closed port and applies every
-        /// value in PortSettings.
+        /// Closes the port it had, then starts from a new SerialPort, so OpenPort always sees a
+        /// closed port and applies every value in PortSettings.
         /// </summary>
         public bool Initialized()
         {
+            if (serialPort.IsOpen)
+                serialPort.Close();
             serialPort = new SerialPort();
 
             if (PortSettings != null)
@@ -166,7 +168,7 @@ namespace CytaLio.ComInterface
             if (BytesRead <= 0)
             {                
                 IsError = true;
-                ErMsg = string.Format("Communication Port {0} did not send a response.\\t\\r Be sure the Port is correct and the message sent was correct.", serialPort.PortName);
+                ErMsg = string.Format("Communication Port {0} did not send a response.\t\r Be sure the Port is correct and the message sent was correct.", serialPort.PortName);
                 return false;
             }
             return true;
@@ -184,6 +186,7 @@ namespace CytaLio.ComInterface
             #region . Serial Send and Receive .
             int stsArray = 0;
             bool retVal = true;
+            errMEssage = string.Empty;
 
             try
             {
@@ -238,6 +241,7 @@ namespace CytaLio.ComInterface
             #region . Serial Send and Receive .
             int stsArray = 0;
             bool retVal = true;
+            errMEssage = string.Empty;
 
             try
             {
@@ -307,9 +311,9 @@ namespace CytaLio.ComInterface
         }
 
         /// <summary>
-        /// Replaces the current port with a new, unopened instance. When the name is found, that
-        /// instance is set to fixed framing: no parity, 8 data bits, no handshake, 250 ms read
-        /// timeout. The name must match exactly.
+        /// Closes the current port and replaces it with a new, unopened instance. When the name is
+        /// found, that instance is set to fixed framing: no parity, 8 data bits, no handshake,
+        /// 250 ms read timeout. The name must match exactly.
         /// </summary>
         public bool FindPort(string PortName, ref string ErMsg, 
                             UInt32 BaudRate, StopBits NumberOfBits = StopBits.Two)
@@ -317,6 +321,8 @@ namespace CytaLio.ComInterface
             string[] ports = SerialPort.GetPortNames();
             Array.Sort(ports);
             bool isFound = false;
+            if (serialPort.IsOpen)
+                serialPort.Close();
             serialPort = new SerialPort();
             try
             {
@@ -342,14 +348,14 @@ namespace CytaLio.ComInterface
             }
             catch (Exception ex)
             {
-                ErMsg = string.Format("Problem Finding Serial Port Device.\\t" +
-                                        "\\r Error Code: {0}", ex.Message);
+                ErMsg = string.Format("Problem Finding Serial Port Device.\t" +
+                                        "\r Error Code: {0}", ex.Message);
             }
 
             // When the port is not found, this message replaces any exception message set above.
             if (!isFound)
                 ErMsg = string.Format("Port {0} was not found." +
-                                        "\\t\\rPlease Select a different COM.", PortName);
+                                        "\t\rPlease Select a different COM.", PortName);
 
             return isFound;
         }

@@ -193,10 +193,9 @@ namespace CytaLio.ModbusProtocol
                 // address, function and CRC.
                 if (type == (byte)FunctionCode.ReadFileRecord)
                 {
-                    // For a read, the byte count is stored as twice the number of records. With 3
-                    // records the byte count is 6, whatever each record's own parameter block
-                    // length turns out to be.
-                    responseByteCount = (byte)(recordFileParameter.Length * 2);
+                    // For a read, the byte count is seven per record: the reference type, file,
+                    // record and length of each sub-request. With 3 records the byte count is 21.
+                    responseByteCount = (byte)(recordFileParameter.Length * 7);
                     //Response Byte Count
                     readRecordRequest.Add(responseByteCount);
 
@@ -303,8 +302,7 @@ namespace CytaLio.ModbusProtocol
             //Register value
             if (registerValue != null)
             {
-                // If fewer values than outputQuantity are supplied, the data area is left as zeros
-                // while the header still declares the full quantity.
+                // Func16 sends no frame when fewer values than outputQuantity are supplied.
                 if (registerValue.Length >= outputQuantity)
                 {
                     for (int i = 0; i < outputQuantity; i++)
@@ -1068,7 +1066,11 @@ namespace CytaLio.ModbusProtocol
 		{
 			resultValue = DirectSerialWrite(address, registerAddress, writeData, ref responseValues);
 		}
-		// For any function code other than 5, 6 or 0, nothing is sent and true is returned.
+		else
+		{
+			// Any other function code sends nothing and fails.
+			resultValue = false;
+		}
 		return resultValue;
 	}
 	
@@ -1078,14 +1080,12 @@ namespace CytaLio.ModbusProtocol
 		
 		if (readFunctionCode == FunctionCode.ReadHoldingRegisters)
 		{
-			Func03_ReadHoldingRegisters(address, startAddress, registerCount, ref responseValue);
+			resultValue = Func03_ReadHoldingRegisters(address, startAddress, registerCount, ref responseValue);
 		}
 		else if (readFunctionCode == FunctionCode.ReadInputRegister)
 		{
-			Func04_ReadInputRegisters(address, startAddress, registerCount, ref responseValue);
+			resultValue = Func04_ReadInputRegisters(address, startAddress, registerCount, ref responseValue);
 		}
-		// This always returns true. Callers must check modbusStatus or ErrorMessageLog to know
-		// whether the read succeeded.
 		return resultValue;
 	}
 	
@@ -1105,6 +1105,14 @@ namespace CytaLio.ModbusProtocol
 		SendMessagesString = string.Empty;
 		ErrorMessageLog = string.Empty;
 		modbusStatus = string.Empty;
+		
+		// Fewer values than registers would write zeros to the rest, so nothing is sent.
+		if (registerValue != null && registerValue.Length < quantityOfRegister)
+		{
+			modbusStatus = "Write Failed. Fewer register values than the quantity.";
+			ErrorMessageLog += System.Environment.NewLine + modbusStatus;
+			return false;
+		}
 		
 		if (CytaLio.Communication.IsConnected)
 		{
@@ -1154,14 +1162,14 @@ namespace CytaLio.ModbusProtocol
 					//check response message length for writing coil/register
 					if (recievedResponseMessage.Length >= 8)
 					{
-						//match respose and request msg bit15 and bit16
-						short msgBit15Values = recievedResponseMessage[6];
-						short msgBit16Values = recievedResponseMessage[7];
+						//match the echoed start address (bytes 2-3) with the request's
+						short msgBit15Values = recievedResponseMessage[2];
+						short msgBit16Values = recievedResponseMessage[3];
 						
 						if (sendRequestMessage.Length >= 8)
 						{
-							if ((msgBit15Values == sendRequestMessage[6])
-							    && (msgBit16Values == sendRequestMessage[7]))
+							if ((msgBit15Values == sendRequestMessage[2])
+							    && (msgBit16Values == sendRequestMessage[3]))
 							{
 								resultValue = true;
 								modbusStatus = "Write successful";
@@ -1222,9 +1230,13 @@ namespace CytaLio.ModbusProtocol
 		if (CytaLio.Communication.IsConnected)
 		{
 			bool resultValue = true;
-			// The fixed 128-byte buffer means CheckResponse reads the CRC from positions 126 and
-			// 127, not from the end of a shorter actual reply.
-			byte[] sendRequestMessage = new byte[8], recievedResponseMessage = new byte[128];
+			// The reply carries, per record, a length byte, a reference-type byte and two bytes
+			// per register, plus 5 framing bytes, so CheckResponse reads the CRC at its end.
+			int responseLength = 5;
+			if (recordFileParameters != null)
+				foreach (RecordFile recordFile in recordFileParameters)
+					responseLength += 2 + 2 * recordFile.Lenght;
+			byte[] sendRequestMessage = new byte[8], recievedResponseMessage = new byte[responseLength];
 			BuildMessage(address, (byte)ModBus2.FunctionCode.ReadFileRecord, recordFileParameters, ref sendRequestMessage);
 			SendMessagesString = "TX: " + GetBytesString(sendRequestMessage);
 
@@ -1252,10 +1264,15 @@ namespace CytaLio.ModbusProtocol
 			
 			SendMessagesString += System.Environment.NewLine + "RX: " + GetBytesString(recievedResponseMessage);
 			
-			// The exception bit is not checked here, and no data is copied into responseValues.
-			// Only the CRC decides the result.
+			// The exception bit is not checked here. Only the CRC decides the result.
 			if (CheckResponse(recievedResponseMessage))
 			{
+				// The registers of every record read, in order, each high byte first.
+				List<short> values = new List<short>();
+				for (int index = 3; index < 3 + recievedResponseMessage[2]; index += recievedResponseMessage[index] + 1)
+					for (int i = index + 2; i + 1 <= index + recievedResponseMessage[index]; i += 2)
+						values.Add((short)((recievedResponseMessage[i] << 8) | recievedResponseMessage[i + 1]));
+				responseValues = values.ToArray();
 				resultValue = true;
 				modbusStatus = "Request successful";
 				ErrorMessageLog += System.Environment.NewLine + modbusStatus;

@@ -355,9 +355,7 @@ namespace CytaLio.ModbusProtocol
             
             if (registerValue != null)
             {
-                // When registerValue holds fewer values than outputQuantity, nothing is copied and
-                // the data bytes stay zero from allocation, but the frame is still sent with the
-                // full count.
+                // Func16 sends no frame when registerValue holds fewer values than outputQuantity.
                 if (registerValue.Length >= outputQuantity)
                 {
                     for (int i = 0; i < outputQuantity; i++)
@@ -374,7 +372,7 @@ namespace CytaLio.ModbusProtocol
             else
             {
                 registerValue = new ushort[outputQuantity];
-                for (int i = 0; i < byteCount; i++)
+                for (int i = 0; i < outputQuantity; i++)
                 {
                     ushort value = registerValue[i];
                     message[messageIndex] = (byte)(value >> 8);
@@ -1176,8 +1174,9 @@ namespace CytaLio.ModbusProtocol
 
                 ReadMessagesString = "RX: " + GetBytesString(returnResponse);
 
-                //identify error bit only
-                if (IsErrorFound(returnResponse[1]) == false)
+                // Byte 1 echoes the register address high byte, which is no exception flag when it
+                // matches the request's.
+                if (returnResponse[1] == message[1] || IsErrorFound(returnResponse[1]) == false)
                 {
                     //Check response CRC passed
                     if (CheckResponse(returnResponse))
@@ -1226,6 +1225,14 @@ namespace CytaLio.ModbusProtocol
 
             //Default = response == request
             bool bFlag = true;
+
+            // Fewer values than registers would write zeros to the rest, so nothing is sent.
+            if (registerValue != null && registerValue.Length < quantityOfRegister)
+            {
+                modbusStatus = "Write Failed. Fewer register values than the quantity.";
+                ErrorMessageLog = ErrorMessageLog + Environment.NewLine + modbusStatus;
+                return false;
+            }
 
             if (DataCom.IsConnected)
             {
@@ -1479,7 +1486,7 @@ namespace CytaLio.ModbusProtocol
         {
             bool functionResult = true;
 
-            // Function codes not listed here are not sent and return true.
+            // Function codes not listed here are not sent and return false.
             if (writeFunctionCode == FunctionCode.WriteSingleRegister)
             {
                 // writeData must hold at least 2 bytes. The first two are read big-endian as the
@@ -1499,6 +1506,10 @@ namespace CytaLio.ModbusProtocol
             else if (writeFunctionCode == FunctionCode.DirectSerialWrite)
             {
                 functionResult = DirectSerialWrite(address, registerAddress, writeData, ref responseValues);
+            }
+            else
+            {
+                functionResult = false;
             }
             return functionResult;
         }

@@ -415,6 +415,9 @@ namespace CytaLio.ModbusProtocol
                 // request, whatever quantityRegister is.
                 if (functionCode == FunctionCode.WriteSingleCoil || functionCode == FunctionCode.WriteSingleRegister)
                     response = new byte[8];
+                // Coils and discrete inputs come back one bit each, packed eight to a byte.
+                if (functionCode == FunctionCode.ReadCoils || functionCode == FunctionCode.ReadDiscreteInputs)
+                    response = new byte[5 + (quantityRegister + 7) / 8];
             
                 //Build outgoing modbus message:
                 BuildMessage(address, (byte)functionCode, startAddress, quantityRegister, ref message);

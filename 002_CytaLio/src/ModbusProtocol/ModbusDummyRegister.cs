@@ -133,8 +133,8 @@ namespace CytaLio.ModbusProtocol
                     }
                     break;
                 case DataFormat.mode.ASCII:
-                    // There are 25 letters here, so GetRange throws when dataSize is over 25.
-                    List<char> data2 = new List<char>() { 'A',  'B',  'C',  'D',  'E',  'F',  'H',  'I',  'J',  'K',  'L',  'M',  'N',  'O',  'P',  'Q',  'R',  'S',  'T',  'U',  'V',  'W',  'X',  'Y',  'Z' };
+                    // There are 26 letters here, so GetRange throws when dataSize is over 26.
+                    List<char> data2 = new List<char>() { 'A',  'B',  'C',  'D',  'E',  'F',  'G',  'H',  'I',  'J',  'K',  'L',  'M',  'N',  'O',  'P',  'Q',  'R',  'S',  'T',  'U',  'V',  'W',  'X',  'Y',  'Z' };
                     // These letters each encode to one UTF-8 byte, so the result is always
                     // dataSize bytes long.
                     data = Encoding.UTF8.GetBytes(data2.GetRange(0, dataSize).ToArray());

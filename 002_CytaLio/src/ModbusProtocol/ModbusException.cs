@@ -127,6 +127,9 @@ namespace CytaLio.ModbusProtocol
                 case ErrorCode.Slave_Device_Failure:
                     msg = "Slave Device Failure.";
                     break;
+                case ErrorCode.Acknowledge:
+                    msg = "Acknowledge";
+                    break;
                 case ErrorCode.Slave_Device_Busy:
                     msg = "Slave Device Busy";
                     break;

@@ -164,10 +164,10 @@ namespace CytaLio.Registers
             /// <returns></returns>
             public static Byte[] GetBytes(double x)
             {
-                // Picks a starting exponent that puts the mantissa near 1023. The logarithm of
-                // zero or a negative x is not finite, so the cast result is not meaningful for
-                // those inputs.
-                short exp = (short)Math.Round(Math.Log(x / 1023) / Math.Log(2));
+                // Picks a starting exponent that puts the mantissa's size near 1023, for negative
+                // x too. The logarithm of zero is not finite, so the cast result is not meaningful
+                // for that input.
+                short exp = (short)Math.Round(Math.Log(Math.Abs(x) / 1023) / Math.Log(2));
                 short m = (short)Math.Round(x * Math.Pow(2, -exp));
                 
                 // Raises the exponent until the mantissa fits in 11 signed bits. Example: x = 3000
@@ -313,11 +313,11 @@ namespace CytaLio.Registers
 
                 Int32 tt4 = Byte.MaxValue & temp4;
 
-                // Bytes are combined big-endian. A high byte of 0x80 or above makes the Int32
-                // negative even in this unsigned variant.
+                // Bytes are combined big-endian and read unsigned, so a high byte of 0x80 or above
+                // gives a large positive value.
                 Int32 temp = temp1 | temp2 | temp3 | tt4;
 
-                double result = temp / (double)multiplier;
+                double result = (UInt32)temp / (double)multiplier;
 
                 return result;
             }

@@ -52,12 +52,13 @@ namespace CytaLio.XDb
 
         /// <summary>
         /// The file name after the last backslash, extension included, becomes the root element
-        /// name, e.g. "C:\\data\\db.xml" gives root "db.xml".
+        /// name, e.g. "C:\\data\\db.xml" gives root "db.xml". A character that an element name
+        /// cannot hold is encoded, so "1 db.xml" gives "_x0031__x0020_db.xml".
         /// </summary>
         public static void OpenDb(string fileName)
         {
             string[] words = fileName.Split('\\');
-            XDbState.OpenXDb(fileName, words[words.Length - 1]);
+            XDbState.OpenXDb(fileName, XmlConvert.EncodeLocalName(words[words.Length - 1]));
         }
 
         public static void CloseDb()

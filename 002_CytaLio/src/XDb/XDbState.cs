@@ -45,9 +45,9 @@ namespace CytaLio.XDb
                 xmlDocument.Load(filePath); 
             }
 
-            // SelectSingleNode returns null when the file's root element has a different name; the
-            // check that follows then appends a root, which fails because the document already has
-            // one.
+            // A file renamed since it was written keeps its old root element: that root is used.
+            if (xmlDocument.DocumentElement != null)
+                rootNodeName = XDbState.rootNodeName = xmlDocument.DocumentElement.Name;
             rootNode = xmlDocument.ChildNodes.Count > 0 ? xmlDocument.SelectSingleNode(rootNodeName) : xmlDocument.CreateElement(rootNodeName);
             if (xmlDocument.SelectSingleNode(rootNodeName) == null)
             {
@@ -260,7 +260,7 @@ namespace CytaLio.XDb
         {
             get
             {
-                return xmlDocument.DocumentElement.IsEmpty;
+                return xmlDocument.DocumentElement.SelectSingleNode("*/*") == null;
             }
         }
 
