@@ -473,20 +473,23 @@ namespace TELRIRIX
                                     DeviceSettingViewUserControl.IsScanDeviceSetCompleted = true;
                                 }
 
-                                if (DetailViewUserControl.IsWriteConfigPolled)
+                                // A write runs once; its flag stays set until the Details tab shows
+                                // its outcome.
+                                bool isConfigWritePending = !MainCommandServices.CaseCommandService.IsConfigurationExecutionComplete;
+                                if (DetailViewUserControl.IsWriteConfigPolled && isConfigWritePending)
                                 {
                                     ExecuteWriteConfiguration(worker);
 
                                 }
-                                if (DetailViewUserControl.IsWriteOutputTrimConfigPolled)
+                                if (DetailViewUserControl.IsWriteOutputTrimConfigPolled && isConfigWritePending)
                                 {
                                     ExecuteWriteOutputTrimConfiguration(worker);
                                 }
-                                if (DetailViewUserControl.IsAddressUpdateEnable)
+                                if (DetailViewUserControl.IsAddressUpdateEnable && isConfigWritePending)
                                 {
                                     ExecuteSetAddressToDevice(worker);
                                 }
-                                if (DetailViewUserControl.IsBaudRateUpdateEnable)
+                                if (DetailViewUserControl.IsBaudRateUpdateEnable && isConfigWritePending)
                                 {
                                     ExecuteSetBaudRateToDevice(worker);
                                 }
@@ -547,9 +550,9 @@ namespace TELRIRIX
             catch (Exception ex)
             {
                 Console.WriteLine("Error: " + ex.Message);
-                SetRefreshButtonImage(false);
+                Dispatcher.Invoke(() => SetRefreshButtonImage(false));
                 mainBackgroundWorker.CancelAsync();
-                DebuggerViewUserControl.UpdateSerialOutput("Main Background Worker Error: " + ex.Message);
+                Dispatcher.Invoke(() => DebuggerViewUserControl.UpdateSerialOutput("Main Background Worker Error: " + ex.Message));
             }
         }
         private void mainBackgroundWorker_ProgressChanged(object send, ProgressChangedEventArgs e)

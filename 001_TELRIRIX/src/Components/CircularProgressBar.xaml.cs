@@ -41,7 +41,7 @@ namespace TELRIRIX.Components
         public void TestProgress()
         {
             Progress = 0;
-            while (Progress <= 100)
+            while (Progress < 100)
             {
                 System.Threading.Thread.Sleep(100);
                 Progress++;

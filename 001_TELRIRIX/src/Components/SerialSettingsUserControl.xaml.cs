@@ -221,7 +221,7 @@ namespace TELRIRIX.Components
                     if (_PortSettings != null)
                     {
                         _PortSettings.PortStopBits = (StopBits)Enum.Parse(typeof(StopBits), cmbStopBits.SelectedItem.ToString(), true);
-                        RaisePropertyChanged("Port Name");
+                        RaisePropertyChanged("Stop Bits");
                     }
                 }
                 catch (Exception ex)

@@ -192,7 +192,7 @@ namespace TELRIRIX.Components
                     if (BasicParameters.IsUpdateSuccessful)
                     {
                         picUpdateStatus.Source = new BitmapImage(new Uri("/ImageIcon/CheckGreen_64x64.png", UriKind.Relative));
-                        BasicParameters.ResetAddressChangeFlags();
+                        BasicParameters.ResetBaudRateChangeFlags();
                     }
                     else
                     {

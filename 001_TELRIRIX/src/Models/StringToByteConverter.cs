@@ -41,8 +41,9 @@ namespace TELRIRIX.Models
 
             }
 
-            // Empty, over-long or failed text all yield 0. Only a parse failure shows a message.
-            return (byte)0x00;
+            // Empty text yields 0. Over-long or failed text leaves the source as it was; only a
+            // parse failure shows a message.
+            return string.IsNullOrEmpty(value as string) ? (object)(byte)0x00 : Binding.DoNothing;
         }
     }
 

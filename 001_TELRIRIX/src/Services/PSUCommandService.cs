@@ -217,6 +217,7 @@ namespace TELRIRIX.Services
                     {
                         //Handle command timeout exception
                         //Application must throw and exception to the parent 
+                        DataCom.Close();
                         throw ex;
                     }
 
@@ -412,6 +413,7 @@ namespace TELRIRIX.Services
                     {
                         //Handle command timeout exception
                         //Application must throw and exception to the parent 
+                        DataCom.Close();
                         throw ex;
                     }
 
@@ -999,7 +1001,7 @@ namespace TELRIRIX.Services
                 byte permissionRgister = 0x88;
                 int index = this.ControlCommands.FindIndex(c => c.Register == permissionRgister);
 
-                if (index > 0)
+                if (index >= 0)
                 {
                     var cmdSeq = this.ControlCommands[index];
 

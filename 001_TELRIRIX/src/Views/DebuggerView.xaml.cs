@@ -113,6 +113,7 @@ namespace TELRIRIX.Views
 									debuggerViewModel.SerialOutputTemporaryString += strCSV + "\n";
 
 									AppendDataDataToFile(debuggerViewModel.LogFileName, debuggerViewModel.SerialOutputTemporaryString);
+									debuggerViewModel.SerialOutputTemporaryString = "";
 								}
 							}
 						}
@@ -159,7 +160,7 @@ namespace TELRIRIX.Views
 								{
 									debuggerViewModel.SerialOutputBinding.Clear();
 									debuggerViewModel.SerialOutputBinding.Add("Welcome to Contoso STANDANRD GUI");
-
+									debuggerViewModel.SerialOutputTemporaryString += strReport.Replace("|", ",") + "\n";
 								}
 								else
 								{
@@ -173,14 +174,13 @@ namespace TELRIRIX.Views
 								if (debuggerViewModel.EnableSaveSerialOutputToCSVFile)
 								{
 									// The file is written only after more than 100 messages, so
-									// about every 101st call flushes the whole accumulated buffer.
+									// about every 101st call flushes the buffered messages.
 									if (logCounter > 100)
 									{
 										if (debuggerViewModel.LogFileName != "")
 										{
-											strCSV = strReport.Replace("|", ",");
-											debuggerViewModel.SerialOutputTemporaryString += strCSV + "\n";
 											AppendDataDataToFile(debuggerViewModel.LogFileName, debuggerViewModel.SerialOutputTemporaryString);
+											debuggerViewModel.SerialOutputTemporaryString = "";
 										}
 										logCounter = 0;
 									}

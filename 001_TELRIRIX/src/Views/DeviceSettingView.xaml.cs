@@ -535,8 +535,8 @@ namespace TELRIRIX.Views
                 if(!IsAppOnline)
                 {
                     borderProgressBar.Visibility = Visibility.Hidden;
-                    
-
+                    if (e.Error != null)
+                        MessageBox.Show("Scan Failed: " + e.Error.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
             catch (Exception error)
@@ -570,10 +570,9 @@ namespace TELRIRIX.Views
                         if (addressStr.Length >= 3)
                             addressStr = addressStr.Substring(1, 2);
 
-                        // Parsed as hex into a byte: "C8" gives 200. Text above "FF" throws
-                        // OverflowException, and non-hex text throws FormatException; either is
-                        // rethrown out of the event handler.
-                        deviceSettingViewModel.ApplicationSettings.DeviceAddress = byte.Parse(txtHexAddress.Text, System.Globalization.NumberStyles.HexNumber);
+                        // Parsed as hex into a byte: "C8" gives 200. Non-hex text throws
+                        // FormatException, which is rethrown out of the event handler.
+                        deviceSettingViewModel.ApplicationSettings.DeviceAddress = byte.Parse(addressStr, System.Globalization.NumberStyles.HexNumber);
                     }
                     
                 }
@@ -590,9 +589,10 @@ namespace TELRIRIX.Views
             {
                 if (deviceSettingViewModel.ApplicationSettings != null)
                 {
-                    // This parses on every keystroke, so empty or partial non-numeric text throws
-                    // FormatException, which is rethrown out of the handler.
-                    deviceSettingViewModel.ApplicationSettings.PollingDelay = int.Parse(txtPollingDelay.Text, System.Globalization.NumberStyles.Number);
+                    // This parses on every keystroke; empty or partial non-numeric text leaves the
+                    // delay as it was.
+                    if (int.TryParse(txtPollingDelay.Text, System.Globalization.NumberStyles.Number, null, out int pollingDelay))
+                        deviceSettingViewModel.ApplicationSettings.PollingDelay = pollingDelay;
                 }
             }
             catch(Exception error)
@@ -608,8 +608,9 @@ namespace TELRIRIX.Views
                 borderProgressBar.Visibility = Visibility.Visible;
                 // The flags are reset before the worker starts, and IsAbortScan is cleared, so a
                 // new scan is not stopped by an earlier Stop. If the worker is still busy, the
-                // click only resets the flags and shows the overlay.
-                IsScanComplete = IsAbortScan = IsScanStart = false;
+                // click only shows the overlay.
+                if (deviceBackgroundWorker == null || !deviceBackgroundWorker.IsBusy)
+                    IsScanComplete = IsAbortScan = IsScanStart = false;
                 IsScanPolled = true;
 
 

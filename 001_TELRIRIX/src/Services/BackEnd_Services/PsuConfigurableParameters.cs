@@ -267,7 +267,12 @@ namespace TELRIRIX.Services.BackEnd_Services
 
         public void ResetAddressChangeFlags()
         {
-            ResetFlags(new[] { AddressConfigChangeFlags, BaudRateConfigChangeFlags }.Where(flag => flag != null), MainCommandServices.CaseCommandService.ConfigurableCommands);
+            ResetFlags(new[] { AddressConfigChangeFlags }.Where(flag => flag != null), MainCommandServices.CaseCommandService.ConfigurableCommands);
+        }
+
+        public void ResetBaudRateChangeFlags()
+        {
+            ResetFlags(new[] { BaudRateConfigChangeFlags }.Where(flag => flag != null), MainCommandServices.CaseCommandService.ConfigurableCommands);
         }
 
         private static void ResetFlags(IEnumerable<BasicConfigurationChangeFlag> flags, List<CommandSequence> caseCommands)
