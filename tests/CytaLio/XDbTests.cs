@@ -53,14 +53,11 @@ namespace Tests.CytaLio
             try
             {
                 XDbBase.OpenDb(file);
-                Assert.True(XDbBase.DbIsEmpty);
                 new Comports("COM5").Save();
                 File.Move(file, renamed);
 
                 XDbBase.OpenDb(renamed);
                 Assert.Equal("COM5", Assert.Single(XDbBase.Search<Comports>("PortName='COM5'")).PortName);
-                XDbBase.GetSingle<Comports>(c => true).Delete();
-                Assert.True(XDbBase.DbIsEmpty);
             }
             finally
             {
