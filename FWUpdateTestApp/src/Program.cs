@@ -20,7 +20,7 @@ namespace FWUpdateTestApp
                 {
                     if (args.Length > 1)
                     {
-                        Console.WriteLine("address " + args[1].ToString());
+                        Console.WriteLine("address " + args[1]);
                     }
                     else
                         Console.WriteLine("address activated");
@@ -29,7 +29,7 @@ namespace FWUpdateTestApp
                 {
                     if (args.Length > 1)
                     {
-                        Console.WriteLine("hexfile " + args[1].ToString());
+                        Console.WriteLine("hexfile " + args[1]);
                     }
                     else
                         Console.WriteLine("hexfile activated");
