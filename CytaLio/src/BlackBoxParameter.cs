@@ -200,9 +200,7 @@ namespace CytaLio
 
                         byte highByte = (byte)(reValue = (ushort)(reValue >> 8));
 
-                        byte[] convertHeximalToBinaryString = new byte[] { highByte, lowByte };
-
-                        baseCommandReference.Data = convertHeximalToBinaryString;
+                        baseCommandReference.Data = new byte[] { highByte, lowByte };
                         if (baseCommandReference.DataFormatMode == Registers.DataFormat.mode.BITMAP)
                         {
                             StatusRegister sr = baseCommandReference.DataFormat as StatusRegister;
@@ -251,8 +249,8 @@ namespace CytaLio
                 {
                     if (RawData != null)
                     { 
-                ushort value1 = (ushort)(RawData[0]);
-                ushort value2 = (ushort)(RawData[1]);
+                ushort value1 = RawData[0];
+                ushort value2 = RawData[1];
 
                 // The first word is the high half. For example, words 0x0001 and 0x0002 give 1 *
                 // 65536 + 2 = 65538. Decimal keeps the full unsigned 32-bit range without

@@ -539,21 +539,21 @@ namespace CytaLio
         /// <param name="data">Data.</param>
         public static uint ConvertDataByteHexValue(byte[] data)
         {
-            byte[] ConvertToBinaryString = new System.Byte[data.Length];
+            byte[] reversedData = new System.Byte[data.Length];
             for (int i = 0; i < data.Length; i++)
             {
-                ConvertToBinaryString[i] = data[i];
+                reversedData[i] = data[i];
             }
 
 
             // Data is big-endian while BitConverter reads little-endian on Windows, so the copy is
             // reversed first. Only two bytes are read, so the result never exceeds 0xFFFF, and
             // input shorter than two bytes throws.
-            Array.Reverse(ConvertToBinaryString);
+            Array.Reverse(reversedData);
 
 
 
-            return BitConverter.ToUInt16(ConvertToBinaryString, 0);
+            return BitConverter.ToUInt16(reversedData, 0);
         }
 
         /// <summary>
@@ -609,8 +609,6 @@ namespace CytaLio
                 temp_string.Append(hexCharacters1[number[i]]);
             }
 
-            string result = temp_string.ToString();
-
             // The zero padding counts digits only, so a minus sign is added outside the padded
             // width.
             int pad = zero_padding - (32 - j);
@@ -619,7 +617,6 @@ namespace CytaLio
                 temp_string.Insert(0, new String('0', pad));
             }
 
-            result = temp_string.ToString();
             if (negative)
             {
                 temp_string.Insert(0, '-');
@@ -686,7 +683,7 @@ namespace CytaLio
                             {
                                 try
                                 {
-                                    foreach (var element in Array_string.ToList())
+                                    foreach (var element in Array_string)
                                     {
                                         returnedValue.Add(byte.Parse(element, NumberStyles.AllowHexSpecifier));
                                     }
@@ -1049,8 +1046,8 @@ namespace CytaLio
             {
                 // At least two bytes are required; a shorter array throws. For example, { 0x12,
                 // 0x34 } gives 0x1234.
-                ushort LowByte = (ushort)data[1];
-                ushort HighByte = (ushort)data[0];
+                ushort LowByte = data[1];
+                ushort HighByte = data[0];
                 HighByte = (ushort)(HighByte << 8);
                 return (ushort)(HighByte | LowByte);
             }

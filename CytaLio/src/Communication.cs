@@ -39,8 +39,7 @@ namespace CytaLio
         }
         public static bool IsConnected { get; set; }
         /// <summary>
-        /// Set on any failure. Only InitializedRS485 clears it, so a failure stays flagged across
-        /// later successful requests.
+        /// Set on any failure. InitializedRS485 and each SendRequest clear it.
         /// </summary>
         public static bool isError = false;
         public static string tempErrorLog = "";

@@ -153,7 +153,7 @@ namespace CytaLio
                 else
                 {
                     isError = true;
-                    errorMsg = string.Format("Communication Device Not Connected.", new object[0]);
+                    errorMsg = "Communication Device Not Connected.";
                     tempErrorLog += Environment.NewLine + "Error Log: " + errorMsg;
                 }
 
@@ -198,7 +198,7 @@ namespace CytaLio
                 else
                 {
                     isError = true;
-                    errorMsg = string.Format("Communication Device Not Connected.", new object[0]);
+                    errorMsg = "Communication Device Not Connected.";
                     tempErrorLog += Environment.NewLine + "Error Log: " + errorMsg;
                 }
 

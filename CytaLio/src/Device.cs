@@ -234,7 +234,7 @@ namespace CytaLio
         /// <summary>
         /// Opens the connection, reads one record and closes it again. Returns null with no error
         /// when the device is not connected. An empty reply gives a zero-filled list and an error.
-        /// If the read throws, Close is skipped.
+        /// If the read throws, the connection is closed and the exception passed on.
         /// </summary>
         public List<ushort> GetFileSingleRecordFromDevice(RecordFile recordFile, out bool isError, out string errorMessage)
         {
@@ -266,7 +266,7 @@ namespace CytaLio
                             {
                                 // Pads to the record length so callers always get a full record,
                                 // e.g. Lenght 38 gives 38 zero words.
-                                ushort[] zero = new ushort[(int)recordFile.Lenght];
+                                ushort[] zero = new ushort[recordFile.Lenght];
                                 data.AddRange(zero);
                                 isErr = true;
                                 // A transport error is reported in preference to the Modbus status

@@ -39,12 +39,12 @@ namespace CytaLio
                 {
                     if (registerData.Length >= 3)
                     {
-                        length = Convert.ToInt32(registerData[0] - 1) / 2;
+                        length = (registerData[0] - 1) / 2;
                         Data = new List<ushort>();
                         for (int index = 2; index < 2 + 2 * length; index += 2)
                         {
-                            ushort ubData = (ushort)registerData[index];
-                            ushort lbData = (ushort)registerData[index + 1];
+                            ushort ubData = registerData[index];
+                            ushort lbData = registerData[index + 1];
                             ubData <<= 8;
                             Data.Add((ushort)(ubData | lbData));
                         }
@@ -108,9 +108,8 @@ namespace CytaLio
             data.Add(lenLsb);
             foreach (ushort us in Data) 
             {
-                ushort temp = us;
-                data.Add((byte)(temp >> 8));
-                data.Add((byte)(temp & 0x00FF));
+                data.Add((byte)(us >> 8));
+                data.Add((byte)(us & 0x00FF));
             }
 
             return data.ToArray();

@@ -320,23 +320,22 @@ namespace CytaLio
                         scanCommand.ExecuteRead();
                         // pollingDelay gives the bus a pause between requests; it is applied after
                         // every read, so a full scan takes at least (addresses × delay).
-                        Thread.Sleep((int)pollingDelay);
+                        Thread.Sleep(pollingDelay);
 
                         //Check if the command if did not give error response
                         if (scanCommand.IsError == false)
                         {
                             //Execute the static command to detected device, before committing the scandevice attribute to list
-                            foreach (Command _scanCmd in this.staticCommands)
+                            foreach (Command scanCmd in this.staticCommands)
                             {
                                 // Each command keeps its own address and ActualData, which
                                 // GetActiveDeviceInfromation reads after this loop.
-                                Command scanCmd = _scanCmd;
                                 //execute command
                                 scanCmd.Address = (byte)i;
                                 scanCmd.ExecuteRead();
                                 // Progress is reported with the address as the percentage value,
                                 // so values of 224..255 are passed to ReportProgress.
-                                Thread.Sleep((int)pollingDelay);
+                                Thread.Sleep(pollingDelay);
 
                                 //report progress
                                 if (worker != null)
@@ -482,7 +481,7 @@ namespace CytaLio
                         scanCommand.Address = (byte)i;
                         // Execute the read the command.
                         scanCommand.ExecuteRead();
-                        Thread.Sleep((int)pollingDelay);
+                        Thread.Sleep(pollingDelay);
 
                         //report progress
                         if (worker != null)
@@ -492,13 +491,12 @@ namespace CytaLio
                         if (scanCommand.IsError == false)
                         {
                             //Execute the static command to detected device, before committing the scandevice attribute to list
-                            foreach (Command _scanCmd in this.staticCommands)
+                            foreach (Command scanCmd in this.staticCommands)
                             {
-                                Command scanCmd = _scanCmd;
                                 //execute command
                                 scanCmd.Address = (byte)i;
                                 scanCmd.ExecuteRead();
-                                Thread.Sleep((int)pollingDelay);
+                                Thread.Sleep(pollingDelay);
 
                                 //report progress
                                 if (worker != null)

@@ -64,12 +64,10 @@ namespace CytaLio
             {
                 if (this.BitmapRegisters.Count >= 16)
                 {
-                    byte[] BitArray = new byte[16];
-
                     var status = from bit in this.BitmapRegisters
                                  select bit.State;
 
-                    bool[] BitArray2 = status.ToArray<bool>();
+                    bool[] BitArray2 = status.ToArray();
 
                     string[] s = new string[BitArray2.Length];
                     for (int j = 0; j < BitArray2.Length; j++)
@@ -88,7 +86,7 @@ namespace CytaLio
 
             usWord = (ushort)uiWordvalue;
 
-            values[1] = (byte)((uint)0xff & uiWordvalue);
+            values[1] = (byte)(0xff & uiWordvalue);
             usWord >>= 8;
             values[0] = (byte)usWord;
             

@@ -40,7 +40,7 @@ namespace Tests.CytaLio
                 Modbus modbus = new Modbus();
                 short relays = 0;
                 Assert.True(modbus.Open(module.Port, 115200, 8, System.IO.Ports.Parity.Even, System.IO.Ports.StopBits.One));
-                Assert.True(modbus.SendFc6(0xD0, 0xAC, 1, ref relays));
+                Assert.True(modbus.SendFc3(0xD0, 0xAC, 1, ref relays));
                 Assert.Equal(unchecked((short)0xAAAA), relays);
                 modbus.Close();
             }

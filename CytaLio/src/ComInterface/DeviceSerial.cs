@@ -80,7 +80,7 @@ namespace CytaLio.ComInterface
             nbrWritten = WriteArray.Count();
             try
             {
-                serialPort.Write(WriteArray, 0, WriteArray.Count<byte>());
+                serialPort.Write(WriteArray, 0, WriteArray.Count());
             }
             catch (Exception)
             {
@@ -184,7 +184,7 @@ namespace CytaLio.ComInterface
         public bool SendRequest(byte[] writeArray, ref byte[] readArray, ref string errorMessage, int timeIntervalms = 10)
         {
             #region . Serial Send and Receive .
-            int stsArray = 0;
+            int nbrWritten = 0;
             bool retVal = true;
             errMEssage = string.Empty;
 
@@ -194,7 +194,7 @@ namespace CytaLio.ComInterface
                 if (this.IsConnected)
                 {
                     ClearBuffer();
-                    if (Write(writeArray, ref stsArray, ref errorMessage))
+                    if (Write(writeArray, ref nbrWritten, ref errorMessage))
                     {
                         Thread.Sleep(timeIntervalms);
                         if (!Read(ref readArray, ref errorMessage))
@@ -239,7 +239,7 @@ namespace CytaLio.ComInterface
         public bool SendRequestForRecord(byte[] writeArray, ref byte[] readArray, ref string errorMessage, int timeIntervalms = 10)
         {
             #region . Serial Send and Receive .
-            int stsArray = 0;
+            int nbrWritten = 0;
             bool retVal = true;
             errMEssage = string.Empty;
 
@@ -248,7 +248,7 @@ namespace CytaLio.ComInterface
                 if (this.IsConnected)
                 {
                     ClearBuffer();
-                    if (Write(writeArray, ref stsArray, ref errorMessage))
+                    if (Write(writeArray, ref nbrWritten, ref errorMessage))
                     {
                         Thread.Sleep(timeIntervalms);
                         if (!ReadArray(ref readArray, ref errorMessage))

@@ -83,10 +83,10 @@ namespace CytaLio.ITS
                     {
                         if (modBusTransaction.Open(com.PortName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
-                            // The Fc3 call takes this buffer by ref; its contents are not read
+                            // The Fc6 call takes this buffer by ref; its contents are not read
                             // back here.
-                            short[] array = new short[8];
-                            modBusTransaction.SendFc3(settings.DeviceAddress, 0xAC, (ushort)relayState, ref array);
+                            short[] values = new short[8];
+                            modBusTransaction.SendFc6(settings.DeviceAddress, 0xAC, (ushort)relayState, ref values);
                             // The outgoing message text is kept, not the reply text as in the read
                             // methods.
                             _MessagesString = modBusTransaction.SendMessagesString;
@@ -132,8 +132,8 @@ namespace CytaLio.ITS
                     {
                         if (modBusTransaction.Open(com.PortName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
-                            short[] array = new short[8];
-                            modBusTransaction.SendFc3(settings.DeviceAddress, 0xAA, (ushort)NewAddress, ref array);
+                            short[] values = new short[8];
+                            modBusTransaction.SendFc6(settings.DeviceAddress, 0xAA, (ushort)NewAddress, ref values);
                             _MessagesString = modBusTransaction.SendMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -163,7 +163,7 @@ namespace CytaLio.ITS
         }
         
         /// <summary>
-        /// Issues an Fc6 request for one register at 0xAA on the device whose address is passed in,
+        /// Issues an Fc3 request for one register at 0xAA on the device whose address is passed in,
         /// using the saved port.
         /// </summary>
         public static short ReadDeviceAddress(byte newDeviceAddress)
@@ -183,7 +183,7 @@ namespace CytaLio.ITS
                         if (modBusTransaction.Open(com.PortName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
 
-                            modBusTransaction.SendFc6(newDeviceAddress, 0xAA, 0x01, ref deviceAddress);
+                            modBusTransaction.SendFc3(newDeviceAddress, 0xAA, 0x01, ref deviceAddress);
                             _MessagesString = modBusTransaction.ReadMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
 
@@ -229,8 +229,8 @@ namespace CytaLio.ITS
                     {
                         if (modBusTransaction.Open(portName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
-                            short[] array = new short[8];
-                            modBusTransaction.SendFc3(settings.DeviceAddress, 0xAC, (ushort)relayState, ref array);
+                            short[] values = new short[8];
+                            modBusTransaction.SendFc6(settings.DeviceAddress, 0xAC, (ushort)relayState, ref values);
                             _MessagesString = modBusTransaction.SendMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -275,7 +275,7 @@ namespace CytaLio.ITS
                         if (modBusTransaction.Open(com.PortName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
 
-                            modBusTransaction.SendFc6(settings.DeviceAddress, 0x55, 0x01, ref value);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, 0x55, 0x01, ref value);
                             _MessagesString = modBusTransaction.ReadMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -333,7 +333,7 @@ namespace CytaLio.ITS
                         if (modBusTransaction.Open(portName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
 
-                            modBusTransaction.SendFc6(settings.DeviceAddress, 0x55, 0x01, ref value);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, 0x55, 0x01, ref value);
                             _MessagesString = modBusTransaction.ReadMessagesString;
                             _MessageCommStatus = modBusTransaction.modbusStatus;
                             modBusTransaction.Close();
@@ -399,7 +399,7 @@ namespace CytaLio.ITS
                         if (modBusTransaction.Open(com.PortName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
 
-                            modBusTransaction.SendFc6(settings.DeviceAddress,(ushort)ModuleRegisters, 0x01, ref holdingReg);
+                            modBusTransaction.SendFc3(settings.DeviceAddress,(ushort)ModuleRegisters, 0x01, ref holdingReg);
 
                             // BitConverter.GetBytes on a short always returns two bytes, so the
                             // length check below always passes. On a little-endian machine,
@@ -468,7 +468,7 @@ namespace CytaLio.ITS
                         if (modBusTransaction.Open(portName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
 
-                            modBusTransaction.SendFc6(settings.DeviceAddress, (ushort)ModuleRegisters, 0x01, ref holdingReg);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, (ushort)ModuleRegisters, 0x01, ref holdingReg);
 
                             var ModuleArray = BitConverter.GetBytes(holdingReg);
 
@@ -529,7 +529,7 @@ namespace CytaLio.ITS
                         if (modBusTransaction.Open(portName, com.Baudrate, com.DataBits, com.PortParity, com.PortStopBits))
                         {
 
-                            modBusTransaction.SendFc6(settings.DeviceAddress, (ushort)ModuleRegisters, 0x01, ref holdingReg);
+                            modBusTransaction.SendFc3(settings.DeviceAddress, (ushort)ModuleRegisters, 0x01, ref holdingReg);
 
                             var ModuleArray = BitConverter.GetBytes(holdingReg);
 
@@ -674,11 +674,11 @@ namespace CytaLio.ITS
     public class Settings : XDbBase
     {
         /// <summary>
-        /// Default device address 208 equals 0xD0, the first member of DeviceAddress.
+        /// The default device address is 0xD0, the first member of DeviceAddress.
         /// </summary>
         public Settings()
         {
-            DeviceAddress = 208;
+            DeviceAddress = (byte)RelayFunction.DeviceAddress.DeviceAddress_D0;
             PortSettings = new Comports();
             StartTime = "00:00:00";
             TimerSetting1 = 720;

@@ -233,7 +233,7 @@ namespace CytaLio.ModbusProtocol
             // count.
             if (recordFileParameter != null)
             {
-                if (type == (byte)0x14)
+                if (type == (byte)FunctionCode.ReadFileRecord)
                 {
                     //byte count
                     //Modbus byte count = 7 * numbers of sub request
@@ -245,7 +245,7 @@ namespace CytaLio.ModbusProtocol
                         listMessage.AddRange(recFile.GetRecordParameterDataForReadRecord());
                     }
                 }
-                else if (type == (byte)0x15)
+                else if (type == (byte)FunctionCode.WriteFileRecord)
                 { 
                     byteCount = 0;
                     List<byte> dataParameter = new List<byte>();

@@ -87,13 +87,13 @@ namespace CytaLio.ModbusProtocol
         }
         /// <summary>
         /// Hex trace of the last exchange: "TX: " with the request, then a new line with "RX: "
-        /// once a reply was read. Cleared at the start of each SendRequest and SendFc3; if the
+        /// once a reply was read. Cleared at the start of each SendRequest and SendFc6; if the
         /// write or read throws, only the TX line remains.
         /// </summary>
         public string SendMessagesString = string.Empty;
 
         /// <summary>
-        /// Trace written by SendFc6 only.
+        /// Trace written by SendFc3 only.
         /// </summary>
         public string ReadMessagesString = string.Empty;
 
@@ -211,7 +211,7 @@ namespace CytaLio.ModbusProtocol
             listByteMessage.Add(type);
             if (recordFileParameter != null)
             {
-                if (type == 0x14)
+                if (type == (byte)FunctionCode.ReadFileRecord)
                 {
                     dataFieldLenght = (byte)(recordFileParameter.Length * 7);
                     listByteMessage.Add(dataFieldLenght);
@@ -220,7 +220,7 @@ namespace CytaLio.ModbusProtocol
                         listByteMessage.AddRange(recordFile.GetRecordParameterDataForReadRecord());
                     }
                 }
-                else if (type == 0x15)
+                else if (type == (byte)FunctionCode.WriteFileRecord)
                 {
                     dataFieldLenght = 0;
                     List<byte> listByteRecordFile = new List<byte>();
@@ -805,7 +805,7 @@ namespace CytaLio.ModbusProtocol
                 }
                 //Build outgoing message header and append the CRC:
                 byte[] header = new byte[8];
-                BuildMessage(address, (byte)0x10, start, registers, ref header);
+                BuildMessage(address, (byte)FunctionCode.WriteMultipleRegister, start, registers, ref header);
                 // Only the first 6 bytes of the 8-byte 0x10 frame are taken. Its CRC covered that
                 // short frame, so it is discarded and the CRC is recomputed over the full message.
                 Array.Copy(header, message, 6);
@@ -867,7 +867,7 @@ namespace CytaLio.ModbusProtocol
         /// The request is built with function code 0x06, so start and registers go out as register
         /// address and value.
         /// </summary>
-        public bool SendFc3(byte address, ushort start, ushort registers, ref short[] values)
+        public bool SendFc6(byte address, ushort start, ushort registers, ref short[] values)
         {
             SendMessagesString = string.Empty;
 
@@ -889,7 +889,7 @@ namespace CytaLio.ModbusProtocol
 
              
                 //Build outgoing modbus message:
-                BuildMessage(address, (byte)0x06, start, registers, ref message);
+                BuildMessage(address, (byte)FunctionCode.WriteSingleRegister, start, registers, ref message);
                 this.SendMessagesString = "TX: " + GetBytesString(message);
                 
                 //Send modbus message to Serial Port:
@@ -973,7 +973,7 @@ namespace CytaLio.ModbusProtocol
         /// The request is built with function code 0x03. Only the first register of the reply lands
         /// in values, high byte from byte 3 and low byte from byte 4.
         /// </summary>
-        public bool SendFc6(byte address, ushort start, ushort registers, ref short values)
+        public bool SendFc3(byte address, ushort start, ushort registers, ref short values)
         {
 
             // Cleared on entry. It then gets " ||  TX: " with the request and a new line with "RX:
@@ -992,7 +992,7 @@ namespace CytaLio.ModbusProtocol
                 byte[] response = new byte[5 +
                     (2 * registers)];
                     //Build outgoing modbus message:
-                    BuildMessage(address, (byte)0x03, start, registers, ref message);
+                    BuildMessage(address, (byte)FunctionCode.ReadHoldingRegisters, start, registers, ref message);
                     ReadMessagesString = ReadMessagesString + " ||  TX: " + GetBytesString(message);
                     //Send modbus message to Serial Port:
                     try

@@ -83,7 +83,6 @@ namespace CytaLio.ModbusProtocol
         public static List<Command> Get256MobusCommandRegisters()
         {
             List<Command> ms = new List<Command>();
-            int step = 0;
             for (int i = 0x00; i <= 0xFF; i++)
             {
                 ms.Add(new Command()
@@ -101,7 +100,6 @@ namespace CytaLio.ModbusProtocol
                 });
 
                 Console.WriteLine("Generated Register: " + i.ToString("X").PadLeft(2, '0'));
-                step = i;
             }
 
             return ms;
@@ -134,10 +132,10 @@ namespace CytaLio.ModbusProtocol
                     break;
                 case DataFormat.mode.ASCII:
                     // There are 26 letters here, so GetRange throws when dataSize is over 26.
-                    List<char> data2 = new List<char>() { 'A',  'B',  'C',  'D',  'E',  'F',  'G',  'H',  'I',  'J',  'K',  'L',  'M',  'N',  'O',  'P',  'Q',  'R',  'S',  'T',  'U',  'V',  'W',  'X',  'Y',  'Z' };
+                    List<char> letters = new List<char>() { 'A',  'B',  'C',  'D',  'E',  'F',  'G',  'H',  'I',  'J',  'K',  'L',  'M',  'N',  'O',  'P',  'Q',  'R',  'S',  'T',  'U',  'V',  'W',  'X',  'Y',  'Z' };
                     // These letters each encode to one UTF-8 byte, so the result is always
                     // dataSize bytes long.
-                    data = Encoding.UTF8.GetBytes(data2.GetRange(0, dataSize).ToArray());
+                    data = Encoding.UTF8.GetBytes(letters.GetRange(0, dataSize).ToArray());
 
                     break;
                 case DataFormat.mode.BITMAP:

@@ -29,7 +29,6 @@ namespace CytaLio.XDb
 			try
 			{
 				// Returns null on any failure, including a null argument, instead of throwing.
-				string XmlizedString = null;
 				MemoryStream memoryStream = new MemoryStream();
 				Type t = pObject.GetType();
 				XmlSerializer xs = new XmlSerializer(t);
@@ -40,8 +39,7 @@ namespace CytaLio.XDb
 					memoryStream = (MemoryStream) xmlTextWriter.BaseStream;
 					// The UTF-8 preamble written by XmlTextWriter is decoded into the returned
 					// string as well.
-					XmlizedString = UTF8ByteArrayToString(memoryStream.ToArray());
-					return XmlizedString;
+					return UTF8ByteArrayToString(memoryStream.ToArray());
 				}
 			}
 			catch (Exception)
@@ -87,8 +85,7 @@ namespace CytaLio.XDb
 		{
 			
 			UTF8Encoding encoding = new UTF8Encoding();
-			string constructedString = encoding.GetString(characters);
-			return (constructedString);
+			return encoding.GetString(characters);
 		}
 		
 		/// <summary>
@@ -99,8 +96,7 @@ namespace CytaLio.XDb
 		private static byte[] StringToUTF8ByteArray(string pXmlString)
 		{
 			UTF8Encoding encoding = new UTF8Encoding();
-			byte[] byteArray = encoding.GetBytes(pXmlString);
-			return byteArray;
+			return encoding.GetBytes(pXmlString);
 		}
 
         /// <summary>
