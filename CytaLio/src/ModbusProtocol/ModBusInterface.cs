@@ -1569,10 +1569,10 @@ namespace CytaLio.ModbusProtocol
                         {
                             // Each pair of bytes is combined big-endian into one register value.
                             // An odd trailing byte is dropped.
-                            ushort separate1 = responseValueBytes[i + 0];
-                            ushort separate0 = responseValueBytes[i + 1];
-                            separate1 <<= 8;
-                            ushort value = (ushort)(separate1 | separate0);
+                            ushort highByte = responseValueBytes[i + 0];
+                            ushort lowByte = responseValueBytes[i + 1];
+                            highByte <<= 8;
+                            ushort value = (ushort)(highByte | lowByte);
 
                             listRegisterValue.Add(value);
                         }
@@ -1617,10 +1617,10 @@ namespace CytaLio.ModbusProtocol
                             // bytes per register big-endian.
                             for (int i = 3; i <= dataLenght && i + 1 < responseValueBytes.Length; i += 2)
                             {
-                                ushort separate1 = responseValueBytes[i + 0];
-                                ushort separate0 = responseValueBytes[i + 1];
-                                separate1 <<= 8;
-                                ushort value = (ushort)(separate1 | separate0);
+                                ushort highByte = responseValueBytes[i + 0];
+                                ushort lowByte = responseValueBytes[i + 1];
+                                highByte <<= 8;
+                                ushort value = (ushort)(highByte | lowByte);
 
                                 listRegisterValue.Add(value);
                                 expectedAddress += 1;
@@ -1641,8 +1641,8 @@ namespace CytaLio.ModbusProtocol
         {
             // data must hold at least 2 bytes; data[0] is the high byte. For example, { 0x12, 0x34
             // } gives 0x1234.
-            ushort secondDataByte = (ushort)data[1];
-            ushort firstDataByte = (ushort)data[0];
+            ushort secondDataByte = data[1];
+            ushort firstDataByte = data[0];
             firstDataByte <<= 8;
 
             return ((ushort)(firstDataByte | secondDataByte));
@@ -1662,8 +1662,8 @@ namespace CytaLio.ModbusProtocol
             for (int i = 0; i < byteIdentifer; i++)
             {
                 int index = i * 2;
-                ushort firstDataByte = (ushort)data[index];
-                ushort secondDataByte = (ushort)data[index + 1];
+                ushort firstDataByte = data[index];
+                ushort secondDataByte = data[index + 1];
                 firstDataByte <<= 8;
 
                 conversionList.Add((ushort)(firstDataByte | secondDataByte));
