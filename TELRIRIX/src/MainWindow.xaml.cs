@@ -88,17 +88,17 @@ namespace TELRIRIX
 
 
         // USER INTERFACE Events ************************************************************************************************
-        private void CommandBinding_CanExecute_1(object sender, CanExecuteRoutedEventArgs e)
+        private void CommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = true;
         }
 
-        private void CommandBinding_Executed_1(object sender, ExecutedRoutedEventArgs e)
+        private void CloseWindowCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             SystemCommands.CloseWindow(this);
         }
 
-        private void CommandBinding_Executed_2(object sender, ExecutedRoutedEventArgs e)
+        private void MaximizeWindowCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             if (_maximized)
             {
@@ -113,7 +113,7 @@ namespace TELRIRIX
 
         }
 
-        private void CommandBinding_Executed_3(object sender, ExecutedRoutedEventArgs e)
+        private void MinimizeWindowCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             SystemCommands.MinimizeWindow(this);
         }
@@ -375,7 +375,7 @@ namespace TELRIRIX
                         string port = "";
 
                         if ((modelReference != null) && (modelReference.MainAppSetting != null) && (modelReference.MainAppSetting.PortSettings != null))
-                            port = "on " + modelReference.MainAppSetting.PortSettings.PortName ?? "";
+                            port = "on " + modelReference.MainAppSetting.PortSettings.PortName;
 
                         mainTabControl.SelectedItem = tabDeviceSettings;
 
@@ -1452,7 +1452,7 @@ namespace TELRIRIX
             mainTabControl.SelectedItem = tabDetails;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void BtnStopPolling_Click(object sender, RoutedEventArgs e)
         {
             if (isPolled)
             {

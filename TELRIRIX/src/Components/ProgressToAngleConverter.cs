@@ -20,9 +20,7 @@ namespace TELRIRIX.Components
 
             // Using 359.999 keeps the result just short of a full turn. With range 0–100, a value
             // of 25 gives 89.99975.
-            var angle = ((((359.999))) * (currentValue / (progressBar.Maximum - progressBar.Minimum)));
-
-            return angle;
+            return 359.999 * (currentValue / (progressBar.Maximum - progressBar.Minimum));
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

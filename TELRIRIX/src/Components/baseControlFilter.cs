@@ -98,7 +98,7 @@ namespace TELRIRIX.Components
             {
                 if (tbox.CaretIndex > 0)
                 {
-                    if ((tbox.Text[tbox.CaretIndex - 1].ToString() ?? "") == CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)
+                    if (tbox.Text[tbox.CaretIndex - 1].ToString() == CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)
                     {
                         tbox.CaretIndex = tbox.CaretIndex - 1;
                         e.Handled = true;
@@ -110,7 +110,7 @@ namespace TELRIRIX.Components
             {
                 if (tbox.CaretIndex < tbox.Text.Length)
                 {
-                    if ((tbox.Text[tbox.CaretIndex].ToString() ?? "") == CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)
+                    if (tbox.Text[tbox.CaretIndex].ToString() == CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)
                     {
                         tbox.CaretIndex = tbox.CaretIndex + 1;
                         e.Handled = true;

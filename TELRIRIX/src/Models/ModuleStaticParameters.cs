@@ -278,20 +278,20 @@ namespace TELRIRIX.Models
                     // showing whatever was there before.
                     if (MainCommandServices.ModuleCommandService.Count > 0)
                     {
-                        ModuleCommandService m_ModuleCommandService = MainCommandServices.ModuleCommandService[activeCaseSlot];
+                        ModuleCommandService moduleCommandService = MainCommandServices.ModuleCommandService[activeCaseSlot];
 
-                        if (m_ModuleCommandService != null)
+                        if (moduleCommandService != null)
                         {
                             // An absent module also leaves everything unchanged, SlotNumber
                             // included. The view can then still show the previous module's values.
-                            if (m_ModuleCommandService.IsPresent == true)
+                            if (moduleCommandService.IsPresent == true)
                             {
                                 SlotNumber = activeCaseSlot + 1;
 
 								// Commands are applied in collection order, and null entries are
 								// skipped. If two commands map to the same property, the later one
 								// wins.
-								foreach (CytaLio.Command cmd in m_ModuleCommandService.StaticCommands)
+								foreach (CytaLio.Command cmd in moduleCommandService.StaticCommands)
                                 {
                                     if (cmd != null)
                                     {

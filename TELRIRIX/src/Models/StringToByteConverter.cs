@@ -25,13 +25,9 @@ namespace TELRIRIX.Models
                 // accepted, while "0100" and "0x1F" fail.
                 if (!string.IsNullOrEmpty(valueString) && valueString.Length <= 4)
                 {
-                    byte m_ConvertedValue = 0x00;
-
                     try
                     {
-                        m_ConvertedValue = byte.Parse(valueString, System.Globalization.NumberStyles.HexNumber);
-
-                        return m_ConvertedValue;
+                        return byte.Parse(valueString, System.Globalization.NumberStyles.HexNumber);
                     }
                     catch (Exception)
                     {

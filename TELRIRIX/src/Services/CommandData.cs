@@ -84,13 +84,13 @@ namespace TELRIRIX.Services
 
                     for (int i = startAddress; i < endIndex; i++)
                     {
-                        ushort temp = DataStorage[i];
-                        byte a = (byte)(temp & 0xFF);
-                        byte b = (byte)( (temp = (ushort)(temp >> 8)) );
+                        ushort register = DataStorage[i];
+                        byte lowByte = (byte)(register & 0xFF);
+                        byte highByte = (byte)(register >> 8);
                         // Each register goes out high byte first, so 0x1234 yields 0x12 then 0x34,
                         // two bytes per register.
-                        data.Add(b);
-                        data.Add(a);
+                        data.Add(highByte);
+                        data.Add(lowByte);
 
                     }
                 }

@@ -118,7 +118,6 @@ namespace TELRIRIX.Services
             // BlackBoxData is replaced with a new empty list on every call.
             // ReadUpdatedBlackBoxData hands out copies of this list.
             BlackBoxData = new List<ushort>();
-            byte[] BuildSuccessBytes = new byte[2];
             string errMsg = "";
 
             // Both block readers open the connection themselves and close it at the end. Callers
@@ -291,7 +290,6 @@ namespace TELRIRIX.Services
         public void ExecuteStandardBlockData()
         {
             List<ushort> temp = new List<ushort>();
-            byte[] BuildSuccessBytes = new byte[2];
             string errMsg = "";
 
             if (modBus != null)
@@ -502,7 +500,6 @@ namespace TELRIRIX.Services
                     {
                         foreach (var cmd in BlackboxCommands)
                         {
-                            var cmdseq = cmd;
                             ushort registerAdrress = cmd.Register;
                             // A command register packs two things. The high byte picks the data
                             // server and the low byte is the offset inside it. For example, 0x4412
@@ -514,7 +511,7 @@ namespace TELRIRIX.Services
 
                             if (cmdServiceType == 0x06)
                             {
-                                cmdseq.Data = this.CommandDataServers[2].GetDataBytes(lSBaddress, cmd.DataSize);
+                                cmd.Data = this.CommandDataServers[2].GetDataBytes(lSBaddress, cmd.DataSize);
                             }
                         }
                     }
@@ -542,7 +539,6 @@ namespace TELRIRIX.Services
                     {
                         foreach (var cmd in MonitoringCommands)
                         {
-                            var cmdseq = cmd;
                             ushort registerAdrress = cmd.Register;
                             byte lSBaddress = (byte)(0xff & registerAdrress);
                             byte cmdServiceType = (byte)(registerAdrress >>= 8);
@@ -551,7 +547,7 @@ namespace TELRIRIX.Services
                             // other category are left untouched.
                             if (cmdServiceType == (byte)Command.CommandServicesCategory.Monitoring)
                             {
-                                cmdseq.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
+                                cmd.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
                             }
                         }
                     }
@@ -574,7 +570,6 @@ namespace TELRIRIX.Services
                     {
                         foreach (var cmd in ControlCommands)
                         {
-                            var cmdseq = cmd;
                             ushort registerAdrress = cmd.Register;
                             byte lSBaddress = (byte)(0xff & registerAdrress);
                             byte cmdServiceType = (byte)(registerAdrress >>= 8);
@@ -585,7 +580,7 @@ namespace TELRIRIX.Services
                             // and 138.
                             if (cmdServiceType == (byte)Command.CommandServicesCategory.Monitoring)
                             {
-                                cmdseq.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
+                                cmd.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
                             }
                         }
                     }
@@ -606,11 +601,8 @@ namespace TELRIRIX.Services
             {
                 if (this.StaticCommands != null)
                 {
-                    var cnt = this.StaticCommands.Count();
-
                     foreach (var cmd in StaticCommands)
                     {
-                        var cmdseq = cmd;
                         ushort registerAdrress = cmd.Register;
                         byte lSBaddress = (byte)(0xff & registerAdrress);
                         byte cmdServiceType = (byte)(registerAdrress >>= 8);
@@ -619,11 +611,11 @@ namespace TELRIRIX.Services
                         // range and server 1 for the 0x44 range. Any other high byte is skipped.
                         if (cmdServiceType == (byte)Command.CommandServicesCategory.Monitoring)
                         {
-                            cmdseq.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
+                            cmd.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
                         }
                         else if (cmdServiceType == 0x44)
                         {
-                            cmdseq.Data = this.CommandDataServers[1].GetDataBytes(lSBaddress, cmd.DataSize);
+                            cmd.Data = this.CommandDataServers[1].GetDataBytes(lSBaddress, cmd.DataSize);
                         }
                     }
                 }
@@ -651,7 +643,6 @@ namespace TELRIRIX.Services
                     {
                         foreach (var cmd in ConfigurableCommands)
                         {
-                            var cmdseqData = cmd;
                             ushort registerAdrress = cmd.Register;
                             byte lSBaddress = (byte)(0xff & registerAdrress);
                             byte cmdServiceType = (byte)(registerAdrress >>= 8);
@@ -661,11 +652,11 @@ namespace TELRIRIX.Services
                             // ExecuteStandardBlockData call.
                             if (cmdServiceType == (byte)Command.CommandServicesCategory.Monitoring)
                             {
-                                cmdseqData.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
+                                cmd.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
                             }
                             else if (cmdServiceType == 0x44)
                             {
-                                cmdseqData.Data = this.CommandDataServers[1].GetDataBytes(lSBaddress, cmd.DataSize);
+                                cmd.Data = this.CommandDataServers[1].GetDataBytes(lSBaddress, cmd.DataSize);
                             }
                         }
                     }
@@ -689,18 +680,17 @@ namespace TELRIRIX.Services
                     {
                         foreach (var cmd in AdvanceConfigurableCommands)
                         {
-                            var cmdseqData = cmd;
                             ushort registerAdrress = cmd.Register;
                             byte lSBaddress = (byte)(0xff & registerAdrress);
                             byte cmdServiceType = (byte)(registerAdrress >>= 8);
 
                             if (cmdServiceType == (byte)Command.CommandServicesCategory.Monitoring)
                             {
-                                cmdseqData.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
+                                cmd.Data = this.CommandDataServers[0].GetDataBytes(lSBaddress, cmd.DataSize);
                             }
                             else if (cmdServiceType == 0x44)
                             {
-                                cmdseqData.Data = this.CommandDataServers[1].GetDataBytes(lSBaddress, cmd.DataSize);
+                                cmd.Data = this.CommandDataServers[1].GetDataBytes(lSBaddress, cmd.DataSize);
                             }
                         }
                     }
@@ -755,8 +745,7 @@ namespace TELRIRIX.Services
 
                     foreach (Command cmd in this.MonitoringCommands)
                     {
-                        var cmdSeq = cmd;
-                        cmdSeq.Address = DeviceAddress; //Set device address to the commands
+                        cmd.Address = DeviceAddress; //Set device address to the commands
 
                         //exit the iteration on the abort input event invokation
                         if (this.IsAbort == true)
@@ -774,7 +763,7 @@ namespace TELRIRIX.Services
                         // The command object itself is passed as progress state, so the handler
                         // can read its freshly read value.
                         worker.ReportProgress(percentage, cmd);
-                        System.Console.WriteLine("Executing:" + cmdSeq.RegisterHex + "||" + cmdSeq.Name);
+                        System.Console.WriteLine("Executing:" + cmd.RegisterHex + "||" + cmd.Name);
                         SetPollingDelay(this.PollingDelay);
                     }
                 }
@@ -814,8 +803,7 @@ namespace TELRIRIX.Services
 
                     foreach (Command cmd in this.StaticCommands)
                     {
-                        var cmdSeq = cmd;
-                        cmdSeq.Address = DeviceAddress; //Set device address to the commands
+                        cmd.Address = DeviceAddress; //Set device address to the commands
 
 
                         //exit the iteration on the abort input event invokation

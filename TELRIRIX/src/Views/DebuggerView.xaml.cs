@@ -242,21 +242,21 @@ namespace TELRIRIX.Views
             ushort retAddress = 0;
 
             //Use 2 bytes bit wise operator to cut off unecessary address bits.. in short extract the lower byte and upper byte...
-            ModuleAddress[] Array16 = Enum.GetValues(typeof(ModuleAddress)).Cast<ModuleAddress>().ToArray();
+            ModuleAddress[] moduleAddresses = Enum.GetValues(typeof(ModuleAddress)).Cast<ModuleAddress>().ToArray();
             //Shifting
 
             //Get the upper and lower bytes from the FCM10K Registers
-            byte upperByte = Convert.ToByte(modRegister & 0xFF); //CUT OFF
+            byte lowerByte = Convert.ToByte(modRegister & 0xFF); //CUT OFF
             // The register's high byte is computed here but never used in the result.
-            byte lowerByte = Convert.ToByte((modRegister >> 8) & 0xFF); //CUT OFF
+            byte upperByte = Convert.ToByte((modRegister >> 8) & 0xFF); //CUT OFF
 
             //Get required Address Fix
-            int offset = (byte)Array16[ModuleSelectedIndex];
+            int offset = (byte)moduleAddresses[ModuleSelectedIndex];
 
             //Shift Multiply
             int Shift = offset * 256; //(A)x(2^8)(2Bytes)
 
-            retAddress = (ushort)(Shift + (byte)upperByte);
+            retAddress = (ushort)(Shift + lowerByte);
 
             return retAddress;
         }

@@ -239,7 +239,7 @@ namespace TELRIRIX.Views
                         
                         if (configs != null)
                         {
-                            Device device = configs.First<Device>();
+                            Device device = configs.First();
                             
                             // Replacing ScannedDevices drops any detected devices and abort flag
                             // held by the previous instance.
