@@ -198,7 +198,7 @@ namespace CytaLio
                         // 0x34 }.
                         byte lowByte = (byte)(reValue & 255);
 
-                        byte highByte = (byte)(reValue = (ushort)(reValue >> 8));
+                        byte highByte = (byte)(reValue >> 8);
 
                         baseCommandReference.Data = new byte[] { highByte, lowByte };
                         if (baseCommandReference.DataFormatMode == Registers.DataFormat.mode.BITMAP)
